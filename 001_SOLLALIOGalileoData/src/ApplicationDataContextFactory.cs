@@ -1,0 +1,50 @@
+using System.Data.Common;
+using System.Data.Entity;
+using SOLLALIO.Framework.Data;
+
+namespace SOLLALIO.Galileo.Data
+{
+    /// <summary>
+    /// Builds ApplicationDataContext instances, either over a given connection or from the named
+    /// connection string.
+    /// </summary>
+    public class ApplicationDataContextFactory : IDataContextFactory
+    {
+        #region Private Fields
+
+        private DbConnection _dbConnection;
+
+        #endregion Private Fields
+
+        #region Constructor(s)
+
+        public ApplicationDataContextFactory()
+        {
+        }
+
+        public ApplicationDataContextFactory(DbConnection connection)
+        {
+            // A shared connection is passed through the constructor that sets
+            // contextOwnsConnection to true. Each created context disposes this connection when it
+            // is disposed.
+            _dbConnection = connection;
+        }
+
+        #endregion Constructor(s)
+
+        #region IDataContextFactory Implementation
+
+        public DbContext CreateContext()
+        {
+            if (_dbConnection != null)
+            {
+                return new ApplicationDataContext(_dbConnection);
+            }
+
+            // Uses the "ApplicationContextConnectionString" entry from config.
+            return new ApplicationDataContext();
+        }
+
+        #endregion IDataContextFactory Implementation
+    }
+}

@@ -1,0 +1,28 @@
+namespace SOLLALIO.Galileo.Data.Migrations
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.1.3-40302")]
+    public sealed partial class DeleteTestEntity : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(DeleteTestEntity));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "201707121930298_Delete-Test-Entity"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Entity;
+using System.Linq;
+using SOLLALIO.Galileo.Entity;
+
+namespace SOLLALIO.Galileo.Data.Repositories
+{
+    /// <summary>
+    /// Team assessment repository
+    /// </summary>
+    public class TeamAssessmentRepository
+        : GenericRepository<ApplicationDataContext, TeamAssessment>, ITeamAssessmentRepository
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="TeamAssessmentRepository"/> class with the specified dependences.
+        /// </summary>
+        /// <param name="context">The application database context.</param>
+        public TeamAssessmentRepository(ApplicationDataContext context)
+            : base(context)
+        {
+            if (context == null)
+            {
+                throw new ArgumentNullException(nameof(context));
+            }
+        }
+
+        /// <summary>
+        /// Gets all assessments for team.
+        /// </summary>
+        /// <param name="teamId">The team identifier.</param>
+        /// <returns>The assessments for the given team.</returns>
+        public IEnumerable<Assessment> GetAllAssessmentsForTeam(int teamId)
+        {
+            // Assessments with no completion date sort as DateTime.MinValue, so they come before
+            // completed ones; equal dates are then ordered by name. The query is returned
+            // unexecuted and runs only when the caller enumerates it, so the context must still be
+            // alive then.
+            var assessments = this.context
+                .Assessments
+                .Where(a => a.IsEnabled)
+                .Include(a => a.TeamAssessments.Where(ta => ta.Team.Id.Equals(teamId)))
+                .OrderBy(a => a.TeamAssessments.Min(ta => ta.Completed ?? DateTime.MinValue)).ThenBy(a => a.Name);
+
+            return assessments;
+        }
+
+        /// <summary>
+        /// This static logger is separate from the base class loggers, so entries written here
+        /// carry this class's name.
+        /// </summary>
+        protected static NLog.Logger logger = NLog.LogManager.GetCurrentClassLogger();
+    }
+}

@@ -1,0 +1,80 @@
+using System;
+using System.Net.Http;
+using System.Security.Principal;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Web.Http;
+using System.Web.Http.Filters;
+using SOLLALIO.Galileo.BLL.Security;
+
+namespace SOLLALIO.Galileo.WebAPI
+{
+	public sealed class SOLLALIOAppsAuthorizeAttribute : AuthorizeAttribute
+	{
+		private IIdentity _identity;
+		private PrivilegeOptions _privileges;
+		private ActiveDirectoryAuthenticationHelper AuthHelper;
+		private Config.SecurityConfiguration SecurityConfig;
+
+		public SOLLALIOAppsAuthorizeAttribute(PrivilegeOptions privileges)
+		{
+			_privileges = privileges;
+			SecurityConfig = new Config.SecurityConfiguration();
+			AuthHelper = new ActiveDirectoryAuthenticationHelper(SecurityConfig);
+		}
+
+        public override void OnAuthorization(System.Web.Http.Controllers.HttpActionContext actionContext)
+        {
+            if (actionContext.RequestContext.Principal.Identity.IsAuthenticated)
+            {
+                _identity = actionContext.RequestContext.Principal.Identity;
+            }
+            base.OnAuthorization(actionContext);
+        }
+
+        public override Task OnAuthorizationAsync(System.Web.Http.Controllers.HttpActionContext actionContext, CancellationToken cancellationToken)
+        {
+            if (actionContext.RequestContext.Principal.Identity.IsAuthenticated)
+            {
+                _identity = actionContext.RequestContext.Principal.Identity;
+            }
+
+            return base.OnAuthorizationAsync(actionContext, cancellationToken);
+        }
+
+		protected override bool IsAuthorized(System.Web.Http.Controllers.HttpActionContext actionContext)
+		{
+			if (_identity == null || string.IsNullOrEmpty(_identity.Name))
+			{
+				throw new InvalidOperationException("Unable to determine user identity. Operation aborted.");
+			}
+
+			try
+			{
+				return IsUserAuthorized(actionContext);
+			}
+			catch (Exception)
+			{
+				return false;
+			}
+		}
+
+		private bool IsUserAuthorized(System.Web.Http.Controllers.HttpActionContext actionContext)
+		{
+			try
+			{
+				var scrubbedUsername = AuthHelper.GetIdentityDomainAndUsername(AuthHelper.GetCurrentUserIdentity());
+
+				var policyEnforcer = new SecurityPolicyEnforcer();
+
+				policyEnforcer.Enforce(scrubbedUsername, _privileges);
+
+				return true;
+			}
+			catch (Exception)
+			{
+				return false;
+			}
+		}
+	}
+}

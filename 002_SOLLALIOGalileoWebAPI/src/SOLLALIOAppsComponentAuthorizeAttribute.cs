@@ -1,0 +1,129 @@
+using System;
+using System.Net.Http;
+using System.Security.Principal;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Web.Http;
+using System.Web.Http.Controllers;
+using SOLLALIO.Galileo.BLL.Security;
+
+namespace SOLLALIO.Galileo.WebAPI
+{
+	public class SOLLALIOAppsComponentAuthorizeAttribute : AuthorizeAttribute
+	{
+		protected SecurableComponentType _componentType;
+		protected string _identifier;
+		protected IIdentity _identity;
+		protected bool _isIdentified;
+		protected PrivilegeOptions _privileges;
+		protected ActiveDirectoryAuthenticationHelper AuthHelper;
+		protected Config.SecurityConfiguration SecurityConfig;
+
+		public SOLLALIOAppsComponentAuthorizeAttribute(SecurableComponentType componentType, PrivilegeOptions privileges)
+			: this(componentType, privileges, false, string.Empty)
+		{
+		}
+
+		public SOLLALIOAppsComponentAuthorizeAttribute(SecurableComponentType componentType, PrivilegeOptions privileges,
+		                                          bool isIdentified, string identifierName)
+		{
+			if (isIdentified && string.IsNullOrEmpty(identifierName))
+			{
+				throw new ArgumentException(
+					"Attempting to instantiate an identified authorization attribute without specifying the identifier name.");
+			}
+
+			_componentType = componentType;
+			_privileges = privileges;
+			_isIdentified = isIdentified;
+			_identifier = identifierName;
+			SecurityConfig = new Config.SecurityConfiguration();
+			AuthHelper = new ActiveDirectoryAuthenticationHelper(SecurityConfig);
+		}
+
+        public override void OnAuthorization(System.Web.Http.Controllers.HttpActionContext actionContext)
+        {
+            if (actionContext.RequestContext.Principal.Identity.IsAuthenticated)
+            {
+                _identity = actionContext.RequestContext.Principal.Identity;
+            }
+
+            base.OnAuthorization(actionContext);
+        }
+
+        public override Task OnAuthorizationAsync(System.Web.Http.Controllers.HttpActionContext actionContext, CancellationToken cancellationToken)
+        {
+            if (actionContext.RequestContext.Principal.Identity.IsAuthenticated)
+            {
+                _identity = actionContext.RequestContext.Principal.Identity;
+            }
+
+            return base.OnAuthorizationAsync(actionContext, cancellationToken);
+        }
+
+		protected string GetIdentifiedValue(System.Web.Http.Controllers.HttpActionContext actionContext)
+		{
+			string result = string.Empty;
+
+			if (actionContext.ControllerContext == null || actionContext.ControllerContext.RouteData == null ||
+			    actionContext.ControllerContext.RouteData.Values == null ||
+			    actionContext.ControllerContext.RouteData.Values.Count == 0 ||
+			    !actionContext.ControllerContext.RouteData.Values.ContainsKey(_identifier))
+			{
+				throw new InvalidOperationException(
+					"Unable to determine appropriate component identifier from action context. Please verify the identifier setting.");
+			}
+
+			result = actionContext.ControllerContext.RouteData.Values[_identifier].ToString();
+
+			if (string.IsNullOrEmpty(result))
+			{
+				throw new InvalidOperationException(
+					"Unable to determine appropriate component identifier from action context. Please verify the identifier setting.");
+			}
+
+			return result;
+		}
+
+		protected override bool IsAuthorized(System.Web.Http.Controllers.HttpActionContext actionContext)
+		{
+			if (_identity == null || string.IsNullOrEmpty(_identity.Name))
+			{
+				throw new InvalidOperationException("Unable to determine user identity. Operation aborted.");
+			}
+
+			try
+			{
+				return IsUserAuthorized(actionContext);
+			}
+			catch (Exception)
+			{
+				return false;
+			}
+		}
+
+		protected virtual bool IsUserAuthorized(System.Web.Http.Controllers.HttpActionContext actionContext)
+		{
+			try
+			{
+				var user = new User();
+				user.LoadByIdentity(_identity);
+
+				var policyEnforcer = new SecurityPolicyEnforcer();
+				if (!_isIdentified)
+				{
+					policyEnforcer.Enforce(user.Username, _privileges, _componentType);
+				}
+				else
+				{
+					GetIdentifiedValue(actionContext);
+				}
+				return true;
+			}
+			catch (Exception)
+			{
+				return false;
+			}
+		}
+	}
+}

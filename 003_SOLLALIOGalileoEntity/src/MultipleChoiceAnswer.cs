@@ -1,0 +1,24 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace SOLLALIO.Galileo.Entity
+{
+    /// <summary>
+    /// The constructor sets Type, so every instance reports MULTIPLE_CHOICE without the caller
+    /// setting it.
+    /// </summary>
+    public class MultipleChoiceAnswer : Answer
+    {
+        public MultipleChoiceAnswer() { Type = AnswerType.MULTIPLE_CHOICE; }
+
+    }
+
+    /// <summary>
+    /// Currently the only answer type; its numeric value is zero.
+    /// </summary>
+    public enum AnswerType
+    {
+        MULTIPLE_CHOICE
+    }
+}
