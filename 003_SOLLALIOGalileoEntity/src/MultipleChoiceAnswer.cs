@@ -15,10 +15,11 @@ namespace SOLLALIO.Galileo.Entity
     }
 
     /// <summary>
-    /// Currently the only answer type; its numeric value is zero.
+    /// MULTIPLE_CHOICE is zero; NOT_APPLICABLE marks the answer that leaves a question out.
     /// </summary>
     public enum AnswerType
     {
-        MULTIPLE_CHOICE
+        MULTIPLE_CHOICE,
+        NOT_APPLICABLE
     }
 }

@@ -18,6 +18,16 @@ namespace SOLLALIO.Galileo.Entity.Security
     /// </summary>
     public class Permission : ModelBase
     {
+        /// <summary>
+        /// The values stored in Privileges; the same bits as the business layer's
+        /// PrivilegeOptions Read and Edit.
+        /// </summary>
+        public static class ValidPermissions
+        {
+            public const int Read = 0x00000002;
+            public const int Write = 0x00000004;
+        }
+
         #region Fields
 
         private string _description;

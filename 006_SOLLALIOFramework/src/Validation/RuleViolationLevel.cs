@@ -11,6 +11,16 @@ namespace SOLLALIO.Framework.Validation
         Error = 0,
 
         /// <summary>
+        /// A failed rule that must be met: counts as Error.
+        /// </summary>
+        Critical = Error,
+
+        /// <summary>
+        /// A failed validation rule: counts as Error.
+        /// </summary>
+        Validation = Error,
+
+        /// <summary>
         /// A warning for this instance, but not a rule violation.
         /// </summary>
         Warning = 1,
