@@ -8,7 +8,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Data.Entity.Validation;
 using SOLLALIO.Framework.Logging;
 using SOLLALIO.Galileo.Config;
-using SOLLALIO.Galileo.Data.Migrations;
 using SOLLALIO.Galileo.Entity;
 using SOLLALIO.Galileo.Entity.Security;
 

@@ -34,7 +34,9 @@ namespace SOLLALIO.Galileo.Data
 
         #region IDataContextFactory Implementation
 
-        public DbContext CreateContext()
+        DbContext IDataContextFactory.CreateContext() => CreateContext();
+
+        public ApplicationDataContext CreateContext()
         {
             if (_dbConnection != null)
             {

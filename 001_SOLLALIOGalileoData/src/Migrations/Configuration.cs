@@ -103,9 +103,9 @@ namespace SOLLALIO.Galileo.Data.Migrations
         private void SeedRolesAndPermissions(ApplicationDataContext context)
         {
             List<Permission> permissions = new List<Permission>();
-            permissions.Add(new Permission { Name = Permissions.ViewOwn.ToString(), Description = "Ability to view completed playbooks created by others.", Privileges = Privileges.Read });
-            permissions.Add(new Permission { Name = Permissions.EditOwn.ToString(), Description = "Ability to edit playbook ownership created and owned by others.", Privileges = Privileges.Write });
-            permissions.Add(new Permission { Name = Permissions.ViewOthers.ToString(), Description = "Ability to view completed assessments created by others.", Privileges = Privileges.Read });
+            permissions.Add(new Permission { Name = Permissions.PLAYBOOK_DETAILS.ToString(), Description = "Ability to view completed playbooks created by others.", Privileges = Permission.ValidPermissions.Read });
+            permissions.Add(new Permission { Name = Permissions.PLAYBOOK_OWNER.ToString(), Description = "Ability to edit playbook ownership created and owned by others.", Privileges = Permission.ValidPermissions.Write });
+            permissions.Add(new Permission { Name = Permissions.ASSESSMENT_DETAILS.ToString(), Description = "Ability to view completed assessments created by others.", Privileges = Permission.ValidPermissions.Read });
 
             // Keyed by Name, which is the enum member's ToString(). Renaming an enum member
             // inserts a new permission row and leaves the old one behind.
@@ -114,13 +114,13 @@ namespace SOLLALIO.Galileo.Data.Migrations
             // fresh database would give the Administrator role an empty permission list.
             context.SaveChanges();
 
-            string[] reviewerPermissions = { Permissions.ViewOwn.ToString(), Permissions.EditOwn.ToString(), Permissions.ViewOthers.ToString() };
+            string[] reviewerPermissions = { Permissions.PLAYBOOK_DETAILS.ToString(), Permissions.PLAYBOOK_OWNER.ToString(), Permissions.ASSESSMENT_DETAILS.ToString() };
 
             List<Role> roles = new List<Role>();
             // Administrator gets every permission present in the table at this moment, including
             // any rows added outside this seed.
-            roles.Add(new Role {Name = Roles.Administrator.ToString(), Description = "Site administrator", IsAdmin = true, Permissions = context.Permissions.ToList()});
-            roles.Add(new Role { Name = Roles.Reviewer.ToString(), Description = "Reviews all user inputted data", IsAdmin = false, Permissions = context.Permissions.Where(p => reviewerPermissions.Contains(p.Name.ToLower())).ToList()});
+            roles.Add(new Role {Name = Roles.ADMIN.ToString(), Description = "Site administrator", IsAdmin = true, Permissions = context.Permissions.ToList()});
+            roles.Add(new Role { Name = Roles.REVIEWER.ToString(), Description = "Reviews all user inputted data", IsAdmin = false, Permissions = context.Permissions.Where(p => reviewerPermissions.Contains(p.Name)).ToList()});
 
             // Roles are matched by Name, the Roles enum member's ToString(), so renaming a member
             // creates a second role row.
@@ -488,7 +488,7 @@ namespace SOLLALIO.Galileo.Data.Migrations
             {
                 // Added after the list is built so each question ends with exactly one such
                 // choice, placed after its graded answers.
-                q.Answers.Add(new Answer() { Text = "Not Applicable", Weight = 0, Type = AnswerType.NotApplicable });
+                q.Answers.Add(new Answer() { Text = "Not Applicable", Weight = 0, Type = AnswerType.NOT_APPLICABLE });
             });
 
             // A question is identified by Text together with AssessmentId and CategoryId. The same
@@ -568,7 +568,7 @@ namespace SOLLALIO.Galileo.Data.Migrations
             // graded answers.
             questions.ForEach(q =>
             {
-                q.Answers.Add(new Answer() { Text = "Not Applicable", Weight = 0, Type = AnswerType.NotApplicable });
+                q.Answers.Add(new Answer() { Text = "Not Applicable", Weight = 0, Type = AnswerType.NOT_APPLICABLE });
             });
 
             // Same composite key as the other question steps, so reruns match on Text,

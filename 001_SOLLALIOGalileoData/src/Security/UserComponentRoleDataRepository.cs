@@ -24,10 +24,10 @@ namespace SOLLALIO.Galileo.Data.Security
 
         #endregion
 
-        public UserComponentRoleDataRepository(ApplicationDataContextFactory contextFactory)
+        public UserComponentRoleDataRepository(IDataContextFactory contextFactory)
             : base(contextFactory)
         {
-            _applicationContextFactory = contextFactory;
+            _applicationContextFactory = (ApplicationDataContextFactory)contextFactory;
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using SOLLALIO.Framework.Data;
-using SOLLALIO.Framework.Diagnostics;
 using SOLLALIO.Framework.Extensions;
 using SOLLALIO.Galileo.Entity.Security;
 

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using SOLLALIO.Galileo.Entity;
+
+namespace SOLLALIO.Galileo.Data.Repositories
+{
+    public interface ITeamAssessmentRepository : IRepository<TeamAssessment>
+    {
+        IEnumerable<Assessment> GetAllAssessmentsForTeam(int teamId);
+    }
+}
