@@ -482,9 +482,9 @@ namespace SOLLALIO.Galileo.BLL
             var roles = _userService.GetCurrentUserRoles();
 
             // Developer Role
-            var isDeveloper = roles.Any(x => x.Permissions.Any(p => p.Name == Entity.Security.Permissions.ManageAssessmentsResults.ToString()
+            var isDeveloper = roles.Any(x => x.Permissions.Any(p => p.Name == Entity.Security.Permissions.ASSESSMENT_DETAILS.ToString()
                                                             && p.Privileges == Entity.Security.Permission.ValidPermissions.Write));
-            var isClientContact = roles.Any(x => x.Permissions.Any(p => p.Name == Entity.Security.Permissions.ManageAssessmentsResults.ToString())
+            var isClientContact = roles.Any(x => x.Permissions.Any(p => p.Name == Entity.Security.Permissions.ASSESSMENT_DETAILS.ToString())
                                                  && x.IsAdmin);
             return isDeveloper || isClientContact;
         }

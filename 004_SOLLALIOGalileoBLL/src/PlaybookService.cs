@@ -18,6 +18,7 @@ using SOLLALIO.Galileo.Entity;
 
 using SOLLALIO.Galileo.Model;
 using SOLLALIO.Framework;
+using User = SOLLALIO.Galileo.Entity.Security.User;
 
 namespace SOLLALIO.Galileo.BLL
 {
@@ -550,8 +551,8 @@ namespace SOLLALIO.Galileo.BLL
         {
             var roles = _userService.GetCurrentUserRoles();
 
-            var isAdmin = roles.Any(x => x.Permissions.Any(p => p.Name == Permissions.ManageUsers.ToString() && p.Privileges == (int)Privilege.Edit));
-            var canManageOwners = roles.Any(x => x.Permissions.Any(p => p.Name == Permissions.ManageUsers.ToString())
+            var isAdmin = roles.Any(x => x.Permissions.Any(p => p.Name == Permissions.PLAYBOOK_OWNER.ToString() && p.Privileges == Entity.Security.Permission.ValidPermissions.Write));
+            var canManageOwners = roles.Any(x => x.Permissions.Any(p => p.Name == Permissions.PLAYBOOK_OWNER.ToString())
                 && x.IsAdmin);
 
             return isAdmin || canManageOwners;
@@ -565,8 +566,8 @@ namespace SOLLALIO.Galileo.BLL
         {
             var roles = _userService.GetCurrentUserRoles();
 
-            var hasExecViewPermission = roles.Any(x => x.Permissions.Any(p => p.Name == Permissions.ExecutiveTeamView.ToString() && p.Privileges ==  (int)Privilege.View));
-            var hasAllViewPermission  = roles.Any(x => x.Permissions.Any(p => p.Name == Permissions.ExecutiveTeamView.ToString())
+            var hasExecViewPermission = roles.Any(x => x.Permissions.Any(p => p.Name == Permissions.PLAYBOOK_DETAILS.ToString() && p.Privileges == Entity.Security.Permission.ValidPermissions.Read));
+            var hasAllViewPermission  = roles.Any(x => x.Permissions.Any(p => p.Name == Permissions.PLAYBOOK_DETAILS.ToString())
                 && x.IsAdmin);
 
             return hasExecViewPermission || hasAllViewPermission;

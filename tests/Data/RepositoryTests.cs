@@ -8,7 +8,8 @@ using Xunit;
 
 namespace SOLLALIO.Galileo.Tests.Data
 {
-    public class RepositoryTests : IClassFixture<SeededDatabase>
+    [Collection(SeededDatabase.Collection)]
+    public class RepositoryTests
     {
         [Fact]
         public void Enabled_assessments_come_back_with_questions_answers_and_categories()

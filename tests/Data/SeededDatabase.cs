@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Xunit;
 
 namespace SOLLALIO.Galileo.Tests.Data
 {
@@ -9,6 +10,8 @@ namespace SOLLALIO.Galileo.Tests.Data
     /// </summary>
     public class SeededDatabase
     {
+        public const string Collection = "Seeded database";
+
         public SeededDatabase()
         {
             var file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Galileo.Tests.sqlite");
@@ -17,5 +20,10 @@ namespace SOLLALIO.Galileo.Tests.Data
             if (UpdateDatabase.Program.Main(new[] { file, schema }) != 0)
                 throw new InvalidOperationException("The test database could not be created.");
         }
+    }
+
+    [CollectionDefinition(SeededDatabase.Collection)]
+    public class SeededDatabaseCollection : ICollectionFixture<SeededDatabase>
+    {
     }
 }

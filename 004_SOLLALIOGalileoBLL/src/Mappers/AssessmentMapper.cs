@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using SOLLALIO.Galileo.Entity;
 using SOLLALIO.Galileo.Model;
-using SOLLALIO.Galileo.BLL.Interfaces;
 using SOLLALIO.Framework;
 using EBLL = SOLLALIO.Galileo.Entity;
 

@@ -1,5 +1,4 @@
 using SOLLALIO.Galileo.Model;
-using SOLLALIO.Galileo.BLL.Interfaces;
 using SOLLALIO.Framework;
 using System;
 using SOLLALIO.Galileo.Entity;
@@ -30,9 +29,9 @@ namespace SOLLALIO.Galileo.BLL.Mappers
 
         public static PlaybookStatus Convert(Status commitmentStatus)
         {
-            if (commitmentStatus.Equals(Status.Complete)) return PlaybookStatus.Complete;
-            else if (commitmentStatus.Equals(Status.InProgress)) return PlaybookStatus.InProgress;
-            else return PlaybookStatus.NotStarted;
+            if (commitmentStatus.Equals(Status.Complete)) return PlaybookStatus.IMPLEMENTED;
+            else if (commitmentStatus.Equals(Status.InProgress)) return PlaybookStatus.IN_PROGRESS;
+            else return PlaybookStatus.PLANNED;
         }
 
         public static CommitmentDTO Convert(Entity.Commitment entity, CommitmentDTO dto = null)
@@ -58,8 +57,8 @@ namespace SOLLALIO.Galileo.BLL.Mappers
         public static Model.Status Convert(PlaybookStatus commitmentStatus)
         {
             // Any status besides Complete and InProgress maps to NotStarted.
-            if (commitmentStatus.Equals(PlaybookStatus.Complete)) return Model.Status.Complete;
-            else if (commitmentStatus.Equals(PlaybookStatus.InProgress)) return Model.Status.InProgress;
+            if (commitmentStatus.Equals(PlaybookStatus.IMPLEMENTED)) return Model.Status.Complete;
+            else if (commitmentStatus.Equals(PlaybookStatus.IN_PROGRESS)) return Model.Status.InProgress;
             else return Model.Status.NotStarted;
         }
     }

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using SOLLALIO.Galileo.Entity.Security;
+using EBLL = SOLLALIO.Galileo.Entity.Security;
 
 namespace SOLLALIO.Galileo.BLL.Security
 {
@@ -8,10 +8,10 @@ namespace SOLLALIO.Galileo.BLL.Security
     /// </summary>
     public interface IUserService
     {
-        User GetById(int id);
+        EBLL.User GetById(int id);
 
-        User GetCurrentUser();
+        EBLL.User GetCurrentUser();
 
-        IEnumerable<Role> GetCurrentUserRoles();
+        IEnumerable<EBLL.Role> GetCurrentUserRoles();
     }
 }

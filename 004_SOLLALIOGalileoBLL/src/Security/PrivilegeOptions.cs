@@ -13,7 +13,11 @@ namespace SOLLALIO.Galileo.BLL.Security
         Read = 0x00000002,
         Edit = 0x00000004,
         Delete = 0x00000008,
-        Submit = 0x00000016,
-        Full = Read | Create | Edit | Delete | Submit
+        Submit = 0x00000010,
+        Full = Read | Create | Edit | Delete | Submit,
+        /// <summary>
+        /// Write control over the whole application: granted by any permission that may edit.
+        /// </summary>
+        Global_WriteAllControl = Edit
     }
 }

@@ -1,4 +1,3 @@
-using SOLLALIO.Framework.Security;
 using System;
 using System.Collections.Generic;
 using System.Linq;
