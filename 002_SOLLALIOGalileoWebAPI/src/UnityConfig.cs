@@ -1,5 +1,6 @@
 using System.Data.Entity;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Injection;
 using System.Diagnostics.CodeAnalysis;
 using System.Web.Http;
 using SOLLALIO.Galileo.Config;
@@ -22,8 +23,9 @@ namespace SOLLALIO.Galileo.WebAPI
 		{
 			var container = new UnityContainer();
 
-			container.RegisterType<DbContext, ApplicationDataContext>(new PerHttpRequestLifetimeManager(),
+			container.RegisterType<ApplicationDataContext>(new PerHttpRequestLifetimeManager(),
 																	  new InjectionConstructor());
+			container.RegisterType<DbContext, ApplicationDataContext>();
 
 			// Generic Repository Support
 			container.RegisterType(typeof (IReadOnlyRepository<>), typeof(GenericReadOnlyRepository<,>));

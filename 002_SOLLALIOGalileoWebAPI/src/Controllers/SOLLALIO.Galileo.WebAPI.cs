@@ -240,7 +240,7 @@ namespace SOLLALIO.Galileo.WebAPI.Controllers {
                     user.IsActive = userData.IsActive;
                     user.FirstLoginDateUTC = System.DateTime.UtcNow;
                     user.LastLoginDateUTC = System.DateTime.UtcNow;
-                    user.AuthenticationProviderType = SOLLALIO.Galileo.BLL.Security.AuthenticationProviderType.WindowsDomain;
+                    user.AuthenticationProviderType = SOLLALIO.Galileo.BLL.Security.AuthenticationProviderType.ActiveDirectory;
                     user.AuthenticationProviderIdentifier = principal.SamAccountName;
                     user.Save();
                 }

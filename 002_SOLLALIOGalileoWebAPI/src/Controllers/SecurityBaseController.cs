@@ -28,7 +28,7 @@ namespace SOLLALIO.Galileo.WebAPI.Controllers
         /// </summary>
         public SecurityBaseController()
         {
-            SecurityConfig = new SecurityConfiguration(isBusinessClassified: true);
+            SecurityConfig = new SecurityConfiguration(loadFromConfiguration: true);
             AuthHelper = new ActiveDirectoryAuthenticationHelper(SecurityConfig);
         }
 

@@ -395,7 +395,7 @@ namespace SOLLALIO.Galileo.WebAPI.Controllers {
 					user.FirstLoginDateUTC = DateTime.UtcNow;
 					user.LastLoginDateUTC = DateTime.UtcNow;
 					user.IsActive = userData.IsActive;
-					user.AuthenticationProviderType = AuthenticationProviderType.Windows;
+					user.AuthenticationProviderType = AuthenticationProviderType.ActiveDirectory;
 					user.AuthenticationProviderIdentifier = principal.SamAccountName;
 					user.Save();
 				}

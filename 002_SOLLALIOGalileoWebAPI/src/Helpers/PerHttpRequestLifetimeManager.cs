@@ -1,12 +1,12 @@
 using System;
-using Microsoft.Practices.Unity;
+using Unity.Lifetime;
 
 namespace SOLLALIO.Galileo.WebAPI.Helpers
 {
     /// <summary>
         /// Class to support per-request lifetime management for Unity.
         /// </summary>
-        public class PerHttpRequestLifetimeManager : LifetimeManager
+        public class PerHttpRequestLifetimeManager : LifetimeManager, ITypeLifetimeManager
         {
             /// <summary>
             /// Key identifier for the per-request lifetime manager.
@@ -17,15 +17,15 @@ namespace SOLLALIO.Galileo.WebAPI.Helpers
             /// Retrieves the value per-request from the current http context.
             /// </summary>
             /// <returns>Key value pair.</returns>
-            public override object GetValue()
+            public override object GetValue(ILifetimeContainer container = null)
             {
-                return (System.Web.HttpContext.Current.Items[_key]);
+                return (System.Web.HttpContext.Current.Items[_key] ?? NoValue);
             }
 
             /// <summary>
             /// Removes the lifetime management value per-request.
             /// </summary>
-            public override void RemoveValue()
+            public override void RemoveValue(ILifetimeContainer container = null)
             {
                 var obj = GetValue();
                 System.Web.HttpContext.Current.Items.Remove(_key);
@@ -35,9 +35,11 @@ namespace SOLLALIO.Galileo.WebAPI.Helpers
             /// Sets the lifetime managed value per-request.
             /// </summary>
             /// <param name="newValue">New value to set per-request;</param>
-            public override void SetValue(object newValue)
+            public override void SetValue(object newValue, ILifetimeContainer container = null)
             {
                 System.Web.HttpContext.Current.Items[_key] = newValue;
             }
+
+            protected override LifetimeManager OnCreateLifetimeManager() => new PerHttpRequestLifetimeManager();
         }
 }

@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="SOLLALIO.Galileo.WebAPI.WebApiApplication" Language="C#" %>
