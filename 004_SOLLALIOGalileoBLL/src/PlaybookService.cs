@@ -231,7 +231,7 @@ namespace SOLLALIO.Galileo.BLL
 
             var entities       = _playbookRepository.Get(expression,
                 x => x.OrderBy(p => p.TeamAssessment.Team.Name),
-                "OWner,Creator,TeamAssessment.Team.Users,TeamAssessment.Assessment,Commitments.Category");
+                "Owner,Creator,TeamAssessment.Team.Users,TeamAssessment.Assessment,Commitments.Category");
             
             return entities.Select(p =>
             {
@@ -267,7 +267,7 @@ namespace SOLLALIO.Galileo.BLL
             }
 
             var entities = _playbookRepository.Get(expression,
-                x => x.OrderBy(p => p.Owner.Id.Equals(user.Id) ? 0 : 1).ThenByDescending(p => p.LastUpdated), "OWner,Creator,TeamAssessment.Team");
+                x => x.OrderBy(p => p.Owner.Id.Equals(user.Id) ? 0 : 1).ThenByDescending(p => p.LastUpdated), "Owner,Creator,TeamAssessment.Team");
 
             return entities.Select(p =>
             {
@@ -415,7 +415,7 @@ namespace SOLLALIO.Galileo.BLL
         {
             var user = _userService.GetCurrentUser();
 
-            var entity   = _playbookRepository.GetOne(x => x.Id.Equals(dto.Id));
+            var entity   = _playbookRepository.GetOne(x => x.Id.Equals(dto.Id), "Commitments");
             var originalEntity = entity;
             var originalDto = dto;
 

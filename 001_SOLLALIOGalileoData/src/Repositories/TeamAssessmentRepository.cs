@@ -35,11 +35,12 @@ namespace SOLLALIO.Galileo.Data.Repositories
             // Assessments with no completion date sort as DateTime.MinValue, so they come before
             // completed ones; equal dates are then ordered by name. The query is returned
             // unexecuted and runs only when the caller enumerates it, so the context must still be
-            // alive then.
+            // alive then. EF6 cannot filter an Include, so the team's assessments are loaded into the
+            // context first and fill in the TeamAssessments of the assessments read below.
+            this.context.Set<TeamAssessment>().Where(ta => ta.TeamId == teamId).Load();
             var assessments = this.context
                 .Assessments
                 .Where(a => a.IsEnabled)
-                .Include(a => a.TeamAssessments.Where(ta => ta.Team.Id.Equals(teamId)))
                 .OrderBy(a => a.TeamAssessments.Min(ta => ta.Completed ?? DateTime.MinValue)).ThenBy(a => a.Name);
 
             return assessments;
