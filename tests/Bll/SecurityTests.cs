@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using SOLLALIO.Galileo.BLL.Security;
 using SOLLALIO.Galileo.Data;
 using SOLLALIO.Galileo.Data.Security;
@@ -37,6 +38,26 @@ namespace SOLLALIO.Galileo.Tests.Bll
             Assert.Throws<UnauthorizedAccessException>(() => enforcer.Enforce(@"TEST\reviewer", PrivilegeOptions.Submit));
             Assert.Throws<UnauthorizedAccessException>(() => enforcer.Enforce(@"TEST\norole", PrivilegeOptions.Global_WriteAllControl));
             Assert.Throws<UnauthorizedAccessException>(() => enforcer.Enforce(@"TEST\inactive", PrivilegeOptions.Global_WriteAllControl));
+        }
+
+        [Fact]
+        public void Default_permissions_drop_a_directory_mapped_role_whose_groups_lack_the_user_and_keep_plain_roles()
+        {
+            var roles = new RoleDataRepository(new ApplicationDataContextFactory());
+            var mapped = roles.Create(new Entity.Security.Role
+            {
+                Name = "MAPPED", AuthenticationProviderType = (int)AuthenticationProviderType.ActiveDirectory,
+                AuthenticationProviderIdentifier = @"NA\;"
+            });
+            var user = SavedUser(@"TEST\mapped", true);
+            roles.AddUser(mapped.Id, user.Id);
+            roles.AddUser(roles.GetByName("REVIEWER").Id, user.Id);
+            user.LoadById(user.Id);
+
+            new UserSecurityHelper(user).ApplyDefaultRolePermissions();
+
+            user.LoadById(user.Id);
+            Assert.Equal(new[] { "REVIEWER" }, user.GetRoles().Select(r => r.Name));
         }
 
         [Fact]

@@ -140,7 +140,7 @@ namespace SOLLALIO.Galileo.WebAPI.Controllers {
                 SOLLALIO.Galileo.BLL.Security.User user = new BLL.Security.User();
                 BLL.Security.UserSecurityHelper secHelper = new BLL.Security.UserSecurityHelper(user);
                 user.LoadById(id);
-                using (UserPrincipal principal = AuthHelper.GetUserPrincipal(user.AuthenticationProviderIdentifier)) {
+                using (UserPrincipal principal = AuthHelper.GetUserPrincipal(user.Username)) {
                     secHelper.ApplyUserPrincipal(principal);
                 }
                 user.Save();
@@ -232,6 +232,7 @@ namespace SOLLALIO.Galileo.WebAPI.Controllers {
                 BLL.Security.UserSecurityHelper secHelper = new BLL.Security.UserSecurityHelper(user);
                 if (SecurityConfig.ForceUserPrincipalResolution) {
                     secHelper.ApplyUserPrincipal(principal);
+                    user.Save();
                 }
                 else {
                     user.Username = userData.Username;

@@ -55,6 +55,13 @@ namespace SOLLALIO.Galileo.BLL.Security
                 return HttpContext.Current.User.Identity;
             }
 
+            // Off the request's thread (the ...Async actions run on Task.Run) the request's
+            // principal still flows with the execution context.
+            if (System.Threading.Thread.CurrentPrincipal != null && System.Threading.Thread.CurrentPrincipal.Identity.IsAuthenticated)
+            {
+                return System.Threading.Thread.CurrentPrincipal.Identity;
+            }
+
             var identity = WindowsIdentity.GetCurrent();
             if (identity != null)
             {

@@ -184,9 +184,8 @@ namespace SOLLALIO.Galileo.BLL.Security
             // Format of identifier string: DOMAIN\ADGROUPNAME,USERNAME;
             //
             _mappedGroupMembership.Clear();
-            // The role's AuthenticationProviderIdentifier must be non-null; a null value throws
-            // here.
-            var groups = ParseProviderGroups(_role.AuthenticationProviderIdentifier);
+            // A role without provider groups maps no directory groups.
+            var groups = ParseProviderGroups(_role.AuthenticationProviderIdentifier ?? string.Empty);
             // Each entry is looked up separately; the map is keyed by the raw entry text, domain
             // prefix included.
             for (var i = 0; i < groups.Length; i++)

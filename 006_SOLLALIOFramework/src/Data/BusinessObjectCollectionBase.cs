@@ -170,7 +170,7 @@ namespace SOLLALIO.Framework.Data
         /// </summary>
         public void Load(Expression<Func<T, bool>> predicate)
         {
-            var converter = new BusinessObjectExpressionConverter();
+            var converter = new BusinessObjectExpressionConverter(typeof(T), typeof(U));
             var expression = (Expression<Func<U, bool>>)converter.Convert(predicate);
             var records = this._repository.GetAll(expression);
             this.ProcessResults(records);

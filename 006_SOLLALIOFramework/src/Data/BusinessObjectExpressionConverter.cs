@@ -18,6 +18,12 @@ namespace SOLLALIO.Framework.Data
         /// </summary>
         private ParameterExpression _paramExpression;
 
+        /// <summary>
+        /// The type whose predicates are converted, and the type they are converted to.
+        /// </summary>
+        private readonly Type _sourceType = typeof(IBusinessObject);
+        private readonly Type _targetType = typeof(IModel);
+
         #endregion Fields
 
 
@@ -28,6 +34,16 @@ namespace SOLLALIO.Framework.Data
         /// </summary>
         public BusinessObjectExpressionConverter()
         {
+        }
+
+        /// <summary>
+        /// Converts predicates over a business object type into predicates over its model type,
+        /// matching members by name.
+        /// </summary>
+        public BusinessObjectExpressionConverter(Type sourceType, Type targetType)
+        {
+            _sourceType = sourceType;
+            _targetType = targetType;
         }
 
         #endregion Constructors
@@ -59,16 +75,16 @@ namespace SOLLALIO.Framework.Data
         {
             // Determine whether this expression represents a function that targets an IBusinessObject implementation.
             // If it does, then create a parameter expression that is for an IModel object instead.
-            if (typeof(T) == typeof(Func<IBusinessObject, bool>))
+            if (typeof(T) == typeof(Func<,>).MakeGenericType(_sourceType, typeof(bool)))
             {
                 // The replacement parameter is stored in a field so VisitParameter can return this
                 // same instance; Expression trees bind parameters by reference, so a fresh
                 // parameter per use would leave the body unbound.
-                _paramExpression = Expression.Parameter(typeof(IModel), "p");
+                _paramExpression = Expression.Parameter(_targetType, "p");
 
                 // The body is visited after the field is set, so every IBusinessObject parameter
                 // and member inside it already maps to the IModel parameter.
-                return Expression.Lambda<Func<IModel, bool>>(Visit(node.Body), _paramExpression);
+                return Expression.Lambda(typeof(Func<,>).MakeGenericType(_targetType, typeof(bool)), Visit(node.Body), _paramExpression);
             }
             else
             {
@@ -80,11 +96,11 @@ namespace SOLLALIO.Framework.Data
         {
             // Determine whether this member expression represents a member (property or column) of IBusinessObject.
             // If so- then return a member access on IModel.
-            if (node.Member.DeclaringType == typeof(IBusinessObject))
+            if (node.Member.DeclaringType.IsAssignableFrom(_sourceType))
             {
                 // Members are matched by name only, so IModel must expose a public instance member
                 // with the same name for each IBusinessObject member used in the predicate.
-                var prop = typeof(IModel).GetMember(node.Member.Name, BindingFlags.Public | BindingFlags.Instance).FirstOrDefault();
+                var prop = _targetType.GetMember(node.Member.Name, BindingFlags.Public | BindingFlags.Instance).FirstOrDefault();
 
                 if (prop == null)
                     throw new InvalidOperationException("Cannot identify corresponding member of IModel");
@@ -106,7 +122,7 @@ namespace SOLLALIO.Framework.Data
         {
             // If the parameter is of type IBusinessObject then replace it with the IModel parameter.
 
-            if (node.Type == typeof(IBusinessObject))
+            if (node.Type == _sourceType)
             {
                 // This returns null unless VisitLambda has already set the field, so an expression
                 // visited outside a matching lambda yields an invalid tree.
