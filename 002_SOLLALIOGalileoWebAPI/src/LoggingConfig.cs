@@ -68,9 +68,9 @@ namespace SOLLALIO.Galileo.WebAPI
 
             if (!string.IsNullOrWhiteSpace(logPath))
             {
-                if (!logPath.EndsWith("\\"))
+                if (!logPath.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
                 {
-                    logPath += "\\";
+                    logPath += System.IO.Path.DirectorySeparatorChar;
                 }
 
                 if (!logPath.EndsWith(".log"))

@@ -5,15 +5,16 @@ using Xunit;
 
 namespace SOLLALIO.Galileo.Tests.Framework
 {
+    class RecordingListener : ILogListener
+    {
+        public List<LogEntry> Entries = new List<LogEntry>();
+        public LogLevel Level { get; set; }
+        public void HandleLogEntry(LogEntry logEntry) { Entries.Add(logEntry); }
+        public void Dispose() { }
+    }
+
     public class LogProviderTests
     {
-        class RecordingListener : ILogListener
-        {
-            public List<LogEntry> Entries = new List<LogEntry>();
-            public LogLevel Level { get; set; }
-            public void HandleLogEntry(LogEntry logEntry) { Entries.Add(logEntry); }
-            public void Dispose() { }
-        }
 
         [Fact]
         public void Entries_reach_a_listener_only_at_or_above_its_severity()

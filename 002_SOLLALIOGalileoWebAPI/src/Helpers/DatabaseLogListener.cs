@@ -54,6 +54,7 @@ namespace SOLLALIO.Galileo.WebAPI.Helpers
             logEntryObject.Timestamp = logEntry.Timestamp;
             logEntryObject.Source = logEntry.Source;
             logEntryObject.Message = logEntry.Message;
+            logEntryObject.Level = (int)logEntry.Level;
             logEntryObject.SessionDetails = "{ Username : '" + username + "', Session : '" + sessionId + "' }";
 
             var exceptionText = string.Empty;

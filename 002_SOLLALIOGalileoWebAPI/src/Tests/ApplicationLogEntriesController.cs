@@ -89,6 +89,7 @@ namespace SOLLALIO.Galileo.WebAPI.Tests
 
         // [POST] api/ApplicationLogEntries
         [HttpPost]
+        [Route("")]
         [ResponseType(typeof(ApplicationLogEntry))]
         [ExceptionHandler(ClassName, 1030, "Exception occurred while adding a ApplicationLogEntry - [POST] /api/ApplicationLogEntries")]
         public IHttpActionResult Post(ApplicationLogEntry data)
