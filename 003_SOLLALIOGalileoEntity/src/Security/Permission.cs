@@ -33,7 +33,7 @@ namespace SOLLALIO.Galileo.Entity.Security
         private string _description;
         private string _name;
         /// <summary>
-        /// A plain integer with no range check; what its values mean is not set in this class.
+        /// A plain integer with no range check; its values are those of ValidPermissions.
         /// </summary>
         private int _privileges;
         private ICollection<Role> _roles;
