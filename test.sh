@@ -1,13 +1,12 @@
 #!/usr/bin/env bash
-# Builds every part, starts the program on 127.0.0.1:$TEST_PORT (default 8089) with a fresh
-# database (002_SOLLALIOGalileoWebAPI/App_Data/Galileo.sqlite is recreated), runs all tests, and
-# stops the program.
+# Starts the program through start.sh (which builds every part, tests included) on
+# 127.0.0.1:$TEST_PORT (default 8089) with a fresh database
+# (002_SOLLALIOGalileoWebAPI/App_Data/Galileo.sqlite is recreated), runs all tests, and stops it.
 set -euo pipefail
 cd "$(dirname "$0")"
 root=$(pwd)
 export MONO_IOMAP=all
 export PORT=${TEST_PORT:-8089} FCGI_PORT=${TEST_FCGI_PORT:-9089} RUN_DIR=$root/.run/test
-dotnet build SOLLALIO.Galileo.slnx -nologo -v q
 rm -f 002_SOLLALIOGalileoWebAPI/App_Data/Galileo.sqlite
 mkdir -p "$RUN_DIR"
 ./start.sh > "$RUN_DIR/server.log" 2>&1 &

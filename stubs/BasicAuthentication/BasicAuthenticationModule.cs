@@ -110,10 +110,7 @@ namespace BasicAuthentication
                         return null;
 
                     var accountName = DomainOf(user.DistinguishedName) + "\\" + user.SamAccountName;
-                    var roles = user.GetAuthorizationGroups()
-                        .Select(g => DomainOf(g.DistinguishedName) + "\\" + g.SamAccountName)
-                        .ToArray();
-                    return new GenericPrincipal(new GenericIdentity(accountName, "Basic"), roles);
+                    return new GenericPrincipal(new GenericIdentity(accountName, "Basic"), new string[0]);
                 }
             }
         }
