@@ -61,6 +61,22 @@ namespace SOLLALIO.Galileo.Tests.Bll
         }
 
         [Fact]
+        public void Detail_groups_find_a_directory_membership_through_a_nested_group()
+        {
+            var user = new User();
+            using (var principal = new ActiveDirectoryAuthenticationHelper().GetUserPrincipal("admin"))
+            {
+                new UserSecurityHelper(user).ApplyUserPrincipal(principal);
+            }
+            var role = new Role { AuthenticationProviderType = AuthenticationProviderType.ActiveDirectory, AuthenticationProviderIdentifier = @"NA\GalileoReporting" };
+
+            // NA\admin is in GalileoReporting only through GalileoAdmins.
+            var detail = new UserRoleDetail(user, role, false);
+
+            Assert.True(detail.MappedGroupMembership[@"NA\GalileoReporting"]);
+        }
+
+        [Fact]
         public void A_directory_account_gives_the_user_its_domain_name_and_details()
         {
             var directory = new ActiveDirectoryAuthenticationHelper();

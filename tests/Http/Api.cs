@@ -36,19 +36,21 @@ namespace SOLLALIO.Galileo.Tests.Http
         public static HttpClient AliceSmith() => SignedIn(@"NA\asmith", "alice123");
 
         /// <summary>
-        /// The administrator, in the seeded ADMIN role.
+        /// The administrator, given the seeded ADMIN role through the directory: the role is mapped to
+        /// NA\GalileoAdmins in the database, as an operator would, and the program applies it.
         /// </summary>
         public static HttpClient Administrator()
         {
-            var client = SignedIn(@"NA\admin", "admin123");
             using (var connection = new SQLiteConnection("Data Source=" + Environment.GetEnvironmentVariable("GALILEO_DB")))
-            using (var command = new SQLiteCommand("INSERT OR IGNORE INTO RoleUser (Role_Id, User_Id) SELECT r.Id, u.Id FROM Role r, \"User\" u WHERE r.Name = @role AND u.Username = @user", connection))
+            using (var command = new SQLiteCommand("UPDATE Role SET AuthenticationProviderType = 1, AuthenticationProviderIdentifier = @groups WHERE Name = @role", connection))
             {
+                command.Parameters.AddWithValue("@groups", @"NA\GalileoAdmins;");
                 command.Parameters.AddWithValue("@role", "ADMIN");
-                command.Parameters.AddWithValue("@user", @"NA\admin");
                 connection.Open();
                 command.ExecuteNonQuery();
             }
+            var client = SignedIn(@"NA\admin", "admin123");
+            client.Send(HttpMethod.Get, "api/auth/ApplyDefaultSecurity").Expect(HttpStatusCode.OK);
             return client;
         }
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using Xunit;
@@ -40,6 +41,23 @@ namespace SOLLALIO.Galileo.Tests.Http
             Assert.Equal("Alice Smith", (string)refreshed["FullName"]);
             alice.Send(HttpMethod.Put, $"api/auth/RefreshAsync/{id}", new { Id = id }).Expect(HttpStatusCode.OK);
             alice.Send(HttpMethod.Put, $"api/auth/Refresh/{id}", new { Id = id + 1 }).Expect(HttpStatusCode.BadRequest);
+        }
+
+        [Fact]
+        public void Directory_groups_give_roles_and_detail_groups_show_the_mapping()
+        {
+            var admin = Api.Administrator();
+            var john = Api.JohnDoe();
+
+            Assert.True((bool)john.Send(HttpMethod.Get, "api/auth/users/NA/admin").Expect(HttpStatusCode.OK).Json()["IsAppAdmin"]);
+            foreach (var (client, member) in new[] { (admin, true), (john, false) })
+            {
+                var id = (int)client.Send(HttpMethod.Get, "api/auth/users/me").Json()["Id"];
+                var adminRole = john.Send(HttpMethod.Get, $"api/auth/users/UserDetailGroups/{id}").Expect(HttpStatusCode.OK).Json()
+                                    .Single(r => (string)r["Rolename"] == "ADMIN");
+                Assert.Equal(member, (bool)adminRole["MappedGroupMembership"][@"NA\GalileoAdmins"]);
+                Assert.Equal(member, (bool)adminRole["IsRoleMember"]);
+            }
         }
 
         [Fact]
