@@ -6,7 +6,6 @@
 //                  the user with that DN when it is in that group directly or through nested groups.
 // Only objects whose DN ends with the search root's DN are searched. Filter values are read back from
 // their \XX escapes. Any other filter throws NotSupportedException.
-using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.DirectoryServices.AccountManagement;
 using System.Linq;
@@ -49,38 +48,16 @@ namespace System.DirectoryServices
             {
                 var user = DirectoryStore.NormalizeDn(Unescape(match.Groups["user"].Value));
                 var group = DirectoryStore.NormalizeDn(Unescape(match.Groups["group"].Value));
-                matches = a => a.Kind == AccountKind.User && SameDn(a.DistinguishedName, user) && IsNestedMember(a, group);
+                matches = a => a.Kind == AccountKind.User && SameDn(a.DistinguishedName, user)
+                            && Principal.TransitiveGroups(a).Any(g => SameDn(g.DistinguishedName, group));
             }
             else
             {
                 throw new NotSupportedException("Directory stand-in: the filter " + filter + " is not supported.");
             }
 
-            var found = DirectoryStore.Current.Accounts.FirstOrDefault(a => IsUnderRoot(a.DistinguishedName) && matches(a));
+            var found = DirectoryStore.Current.Accounts.FirstOrDefault(a => PrincipalContext.IsUnder(a.DistinguishedName, _searchRoot.DistinguishedName) && matches(a));
             return found == null ? null : new SearchResult(found, PropertiesToLoad.Cast<string>());
-        }
-
-        private bool IsUnderRoot(string dn)
-        {
-            var root = _searchRoot.DistinguishedName;
-            return SameDn(dn, root) || dn.EndsWith("," + root, StringComparison.OrdinalIgnoreCase);
-        }
-
-        private static bool IsNestedMember(DirectoryAccount account, string groupDn)
-        {
-            var seen = new HashSet<DirectoryAccount>();
-            var pending = new Queue<DirectoryAccount>(account.MemberOf);
-            while (pending.Count > 0)
-            {
-                var group = pending.Dequeue();
-                if (!seen.Add(group))
-                    continue;
-                if (SameDn(group.DistinguishedName, groupDn))
-                    return true;
-                foreach (var outer in group.MemberOf)
-                    pending.Enqueue(outer);
-            }
-            return false;
         }
 
         private static bool SameDn(string left, string right) => string.Equals(left, right, StringComparison.OrdinalIgnoreCase);

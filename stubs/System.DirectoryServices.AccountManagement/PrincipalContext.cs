@@ -77,7 +77,7 @@ namespace System.DirectoryServices.AccountManagement
             return string.Equals(account.Domain, _name, StringComparison.OrdinalIgnoreCase);
         }
 
-        private static bool IsUnder(string dn, string container)
+        internal static bool IsUnder(string dn, string container)
         {
             return string.Equals(dn, container, StringComparison.OrdinalIgnoreCase)
                 || dn.EndsWith("," + container, StringComparison.OrdinalIgnoreCase);
