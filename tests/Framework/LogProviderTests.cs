@@ -65,5 +65,13 @@ namespace SOLLALIO.Galileo.Tests.Framework
             }
             Assert.Single(recording.Entries);
         }
+
+        [Fact]
+        public void An_entry_prints_its_time_on_the_24_hour_clock()
+        {
+            var entry = new LogEntry(LogLevel.Error, new DateTime(2026, 12, 13, 13, 5, 9), "test", 1, "message");
+
+            Assert.StartsWith("[Error] [2026-12-13 13:05:09] [test 1] message", entry.ToString());
+        }
     }
 }

@@ -265,12 +265,15 @@ namespace SOLLALIO.Framework.Data
         /// </summary>
         protected virtual void ProcessResults(ICollection<U> records)
         {
-            this.List.Clear();
-            foreach (U result in records)
+            lock (this._entityCollectionLocker)
             {
-                var instance = new T();
-                instance.ApplyModel(result);
-                this.List.Add(instance);
+                this.List.Clear();
+                foreach (U result in records)
+                {
+                    var instance = new T();
+                    instance.ApplyModel(result);
+                    this.List.Add(instance);
+                }
             }
         }
 

@@ -109,8 +109,8 @@ namespace SOLLALIO.Framework.Logging
 
         public override string ToString()
         {
-            // "hh" is a 12-hour clock with no AM/PM marker, so 01:00 and 13:00 both print as 01.
-            var timestampFormat = "yyyy-MM-dd hh:mm:ss";
+            // "HH" is the 24-hour clock, so 01:00 and 13:00 stay apart.
+            var timestampFormat = "yyyy-MM-dd HH:mm:ss";
             // Format is [Level] [time] [source id] message, then a new line, then the exception
             // message and stack trace if there is one.
             return string.Format("[{0}] [{1}] [{2} {3}] {4} \r\n{5}",

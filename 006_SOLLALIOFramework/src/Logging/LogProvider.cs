@@ -57,7 +57,10 @@ namespace SOLLALIO.Framework.Logging
             }
             set
             {
-                this.LogListeners[name] = value;
+                lock (this.LogListeners)
+                {
+                    this.LogListeners[name] = value;
+                }
             }
         }
 
@@ -74,31 +77,37 @@ namespace SOLLALIO.Framework.Logging
             {
                 throw new ArgumentException("The log listener name cannot be null or blank");
             }
-            if (this.LogListeners.ContainsKey(name))
+            lock (this.LogListeners)
             {
-                throw new Exception("A resource with name '" + name + "' already exists in the collection.");
+                if (this.LogListeners.ContainsKey(name))
+                {
+                    throw new Exception("A resource with name '" + name + "' already exists in the collection.");
+                }
+                this.LogListeners.Add(name, listener);
             }
-            this.LogListeners.Add(name, listener);
         }
 
         /// <summary>
-        /// The first Dispose that throws stops the loop, so later listeners are not disposed. The
-        /// dictionary is still cleared.
+        /// A Dispose that throws does not stop the loop, so every listener is disposed. The
+        /// dictionary is then cleared.
         /// </summary>
         public void ClearListeners()
         {
-            try
+            lock (this.LogListeners)
             {
                 foreach (string key in this.LogListeners.Keys)
                 {
-                    this.LogListeners[key].Dispose();
-                }
-            }
-            catch (Exception)
-            {
+                    try
+                    {
+                        this.LogListeners[key].Dispose();
+                    }
+                    catch (Exception)
+                    {
 
+                    }
+                }
+                this.LogListeners.Clear();
             }
-            this.LogListeners.Clear();
             GC.Collect();
         }
 
@@ -120,26 +129,27 @@ namespace SOLLALIO.Framework.Logging
         /// <summary>
         /// Lower enum values count as more severe. An entry is sent to a listener when its level is
         /// at or below that listener's level. Errors in any one listener are swallowed so the
-        /// others still run.
+        /// others still run. Listeners are added and removed under the same lock as this loop.
         /// </summary>
         public void Log(LogEntry entry)
         {
             var level = (byte)entry.Level;
-            // Adding or removing listeners during this loop throws on the next step, and that
-            // error is not caught.
-            foreach (string key in this.LogListeners.Keys)
+            lock (this.LogListeners)
             {
-                try
+                foreach (string key in this.LogListeners.Keys)
                 {
-                    var listener = this.LogListeners[key];
-                    var listenerLogLevel = (byte)listener.Level;
-                    if (level <= listenerLogLevel)
+                    try
                     {
-                        listener.HandleLogEntry(entry);
+                        var listener = this.LogListeners[key];
+                        var listenerLogLevel = (byte)listener.Level;
+                        if (level <= listenerLogLevel)
+                        {
+                            listener.HandleLogEntry(entry);
+                        }
                     }
-                }
-                catch (Exception)
-                {
+                    catch (Exception)
+                    {
+                    }
                 }
             }
         }
@@ -153,8 +163,11 @@ namespace SOLLALIO.Framework.Logging
             {
                 throw new ArgumentException("The log listener name cannot be null or blank");
             }
-            this.LogListeners[name].Dispose();
-            return this.LogListeners.Remove(name);
+            lock (this.LogListeners)
+            {
+                this.LogListeners[name].Dispose();
+                return this.LogListeners.Remove(name);
+            }
         }
 
         /// <summary>
