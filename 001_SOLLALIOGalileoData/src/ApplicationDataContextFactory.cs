@@ -24,9 +24,8 @@ namespace SOLLALIO.Galileo.Data
 
         public ApplicationDataContextFactory(DbConnection connection)
         {
-            // A shared connection is passed through the constructor that sets
-            // contextOwnsConnection to true. Each created context disposes this connection when it
-            // is disposed.
+            // A shared connection is passed on with contextOwnsConnection false, so disposing one
+            // created context leaves the connection open for the next.
             _dbConnection = connection;
         }
 
@@ -40,7 +39,7 @@ namespace SOLLALIO.Galileo.Data
         {
             if (_dbConnection != null)
             {
-                return new ApplicationDataContext(_dbConnection);
+                return new ApplicationDataContext(_dbConnection, false);
             }
 
             // Uses the "ApplicationContextConnectionString" entry from config.

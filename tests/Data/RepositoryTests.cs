@@ -1,3 +1,5 @@
+using System.Configuration;
+using System.Data.SQLite;
 using System.Linq;
 using SOLLALIO.Galileo.Data;
 using SOLLALIO.Galileo.Data.Repositories;
@@ -26,8 +28,21 @@ namespace SOLLALIO.Galileo.Tests.Data
                     Assert.NotEmpty(q.Answers);
                     Assert.False(string.IsNullOrEmpty(q.Category.Name));
                 });
-                Assert.Contains(assessments.SelectMany(a => a.Questions).SelectMany(q => q.Answers),
-                                a => a.Type == AnswerType.NOT_APPLICABLE && a.Text == "Not Applicable");
+                Assert.All(assessments.SelectMany(a => a.Questions), q => Assert.Contains(q.Answers,
+                                a => a.Type == AnswerType.NOT_APPLICABLE && a.Text == "Not Applicable"));
+            }
+        }
+
+        [Fact]
+        public void Contexts_made_over_a_shared_connection_leave_it_usable_for_the_next()
+        {
+            using (var connection = new SQLiteConnection(ConfigurationManager.ConnectionStrings["ApplicationContextConnectionString"].ConnectionString))
+            {
+                var factory = new ApplicationDataContextFactory(connection);
+                using (var context = factory.CreateContext())
+                    Assert.NotEmpty(context.Assessments.ToList());
+                using (var context = factory.CreateContext())
+                    Assert.NotEmpty(context.Assessments.ToList());
             }
         }
 

@@ -45,6 +45,13 @@ namespace SOLLALIO.Galileo.Tests.Http
             Assert.Contains(alice.Send(HttpMethod.Get, "api/assessments/1/teamAssessments").Json(), t => (int)t["TeamAssessmentId"] == id);
             john.Send(HttpMethod.Get, "api/teams/999999/assessments").Expect(HttpStatusCode.NotFound);
             john.Send(HttpMethod.Get, $"api/teams/{team}/assessments/3").Expect(HttpStatusCode.NotFound);
+
+            // Only this team's assessments order its list: its unfinished Dojo comes before its
+            // completed Dev Ops, whatever another team has left unfinished.
+            john.Send(HttpMethod.Post, $"api/teams/{Teams.Create(john)}/assessments/1/start").Expect(HttpStatusCode.OK);
+            john.Send(HttpMethod.Post, $"api/teams/{team}/assessments/3/start").Expect(HttpStatusCode.OK);
+            Assert.Equal(new[] { "Dojo Maturity Model for IT", "Dev Ops Playbook Assessment" },
+                         john.Send(HttpMethod.Get, $"api/teams/{team}/assessments").Json().Select(a => (string)a["Name"]));
         }
     }
 }

@@ -729,7 +729,7 @@ namespace SOLLALIO.Galileo.Data.Migrations
 
             questions.ForEach(q =>
             {
-                q.Answers.Add(new MultipleChoiceAnswer() { Text = "Not Applicable", Weight = 0});
+                q.Answers.Add(new Answer() { Text = "Not Applicable", Weight = 0, Type = AnswerType.NOT_APPLICABLE });
             });
 
             // Upserted on Text, AssessmentId and CategoryId like the other assessments. A renamed

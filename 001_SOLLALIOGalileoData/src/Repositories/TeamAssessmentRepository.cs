@@ -33,15 +33,16 @@ namespace SOLLALIO.Galileo.Data.Repositories
         public IEnumerable<Assessment> GetAllAssessmentsForTeam(int teamId)
         {
             // Assessments with no completion date sort as DateTime.MinValue, so they come before
-            // completed ones; equal dates are then ordered by name. The query is returned
-            // unexecuted and runs only when the caller enumerates it, so the context must still be
-            // alive then. EF6 cannot filter an Include, so the team's assessments are loaded into the
-            // context first and fill in the TeamAssessments of the assessments read below.
+            // completed ones; equal dates are then ordered by name. Only this team's assessments
+            // count for the order. The query is returned unexecuted and runs only when the caller
+            // enumerates it, so the context must still be alive then. EF6 cannot filter an Include,
+            // so the team's assessments are loaded into the context first and fill in the
+            // TeamAssessments of the assessments read below.
             this.context.Set<TeamAssessment>().Where(ta => ta.TeamId == teamId).Load();
             var assessments = this.context
                 .Assessments
                 .Where(a => a.IsEnabled)
-                .OrderBy(a => a.TeamAssessments.Min(ta => ta.Completed ?? DateTime.MinValue)).ThenBy(a => a.Name);
+                .OrderBy(a => a.TeamAssessments.Where(ta => ta.TeamId == teamId).Min(ta => ta.Completed ?? DateTime.MinValue)).ThenBy(a => a.Name);
 
             return assessments;
         }

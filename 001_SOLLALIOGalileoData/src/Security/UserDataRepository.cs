@@ -130,6 +130,12 @@ namespace SOLLALIO.Galileo.Data.Security
                 User user = this.QueryInclude(context.Users).FirstOrDefault(u => u.Id == userId);
                 Role role = context.Roles.Find(roleId);
 
+                if (!user.IsModelPopulated())
+                    throw new InvalidOperationException("Specified user does not exist or could not be found.");
+
+                if (!role.IsModelPopulated())
+                    throw new InvalidOperationException("Specified role does not exist or could not be found.");
+
                 // The lookup matches all four values, so adding the same assignment twice is a
                 // no-op rather than a duplicate row.
                 bool existing = context.ComponentRoles.FirstOrDefault(r => r.UserId == userId && r.RoleId == roleId && r.ComponentType == componentType && r.ComponentId == componentId).IsModelPopulated();
@@ -198,6 +204,12 @@ namespace SOLLALIO.Galileo.Data.Security
             {
                 User user = this.QueryInclude(context.Users).FirstOrDefault(u => u.Id == userId);
                 Role role = context.Roles.Find(roleId);
+
+                if (!user.IsModelPopulated())
+                    throw new InvalidOperationException("Specified user does not exist or could not be found.");
+
+                if (!role.IsModelPopulated())
+                    throw new InvalidOperationException("Specified role does not exist or could not be found.");
 
                 // The duplicate check compares ComponentCode as given, so its case and padding
                 // must match what was stored.
