@@ -236,8 +236,8 @@ namespace SOLLALIO.Galileo.BLL
         public void UpdateTeamAssessment(TeamAssessmentDTO dto, bool submit = false)
         {
             var teamAssessment = _teamAssessmentRepository.GetOne(x => x.Id.Equals(dto.TeamAssessmentId), includeProperties: "Responses,Assessment");
-            var originalEntity = teamAssessment;
-            var originalDTO = dto;
+            var originalEntity = SOLLALIO.Framework.Logging.JsonSerializer.SerializeObject(teamAssessment);
+            var originalDTO = Newtonsoft.Json.JsonConvert.SerializeObject(dto);
 
             if (teamAssessment == null)
                 throw new RecordNotFoundException("Team assessment does not exist.");
@@ -292,7 +292,7 @@ namespace SOLLALIO.Galileo.BLL
 
             TeamAssessmentMapper.Convert(teamAssessment, dto);
             dto.IsCompletedByMe = IsCurrentUserAssessmentOwner(teamAssessment);
-            logger.Debug("{0} team assessment. {{ \"New Entity\": {1} \"New DTO\": {2} \"Original Entity\":{3} \"Original DTO\": {4} }}", submit ? "Submitted" : "Updated", SOLLALIO.Framework.Logging.JsonSerializer.SerializeObject(teamAssessment), Newtonsoft.Json.JsonConvert.SerializeObject(dto), SOLLALIO.Framework.Logging.JsonSerializer.SerializeObject(originalEntity), Newtonsoft.Json.JsonConvert.SerializeObject(originalDTO));
+            logger.Debug("{0} team assessment. {{ \"New Entity\": {1} \"New DTO\": {2} \"Original Entity\":{3} \"Original DTO\": {4} }}", submit ? "Submitted" : "Updated", SOLLALIO.Framework.Logging.JsonSerializer.SerializeObject(teamAssessment), Newtonsoft.Json.JsonConvert.SerializeObject(dto), originalEntity, originalDTO);
         }
         #endregion
 
@@ -377,7 +377,8 @@ namespace SOLLALIO.Galileo.BLL
                 return true;
             });
 
-            return Math.Round((pointsEarned / maxPoints), 2);
+            // Nothing to score when every response is Not Applicable or weightless.
+            return maxPoints == 0 ? 0 : Math.Round((pointsEarned / maxPoints), 2);
         }
 
         /// <summary>

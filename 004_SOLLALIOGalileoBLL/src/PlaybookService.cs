@@ -429,6 +429,11 @@ namespace SOLLALIO.Galileo.BLL
                 throw new RecordValidationException("This playbook has been archived and is readonly.");
             }
 
+            if (!entity.OwnerId.Equals(user.Id) && !UserHasPermissionToEditPlaybookOwner())
+            {
+                throw new RecordValidationException("You do not have permission to edit this playbook.");
+            }
+
             UpdatePlaybookOwner(entity, dto.OwnerId);
             
             PlaybookMapper.Convert(dto, entity);
@@ -464,7 +469,7 @@ namespace SOLLALIO.Galileo.BLL
             var playbooks = _playbookRepository.Get(x => x.Id == dto.TeamAssessment.TeamAssessmentId && !x.IsArchived);
             if (playbooks.Any())
             {
-                playbooks.Select(x => { x.IsArchived = true; _playbookRepository.Update(x); return x.Id; });
+                playbooks.Select(x => { x.IsArchived = true; _playbookRepository.Update(x); return x.Id; }).ToList();
             }
 
             if (!teamAssessment.Team.Users.Select(x => x.Id).Contains(user.Id))

@@ -102,8 +102,8 @@ namespace SOLLALIO.Galileo.BLL
         public void UpdateTeam(TeamDTO dto)
         {
             var team = _teamRepository.GetById(dto.Id);
-            var oldTeam = team;
-            var oldTeamDto = dto;
+            var oldTeam = JsonSerializer.SerializeObject(team);
+            var oldTeamDto = JsonConvert.SerializeObject(dto);
 
             if (team == null)
                 throw new RecordNotFoundException("Team does not exist.");
@@ -113,7 +113,7 @@ namespace SOLLALIO.Galileo.BLL
             TeamMapper.Convert(dto, team);
             _teamRepository.Update(team);
             _teamRepository.Save();
-            logger.Debug("Updated team. {{ \"New Entity\": {0} \"New DTO\": {1} \"Original Entity\":{2} \"Original DTO\": {3} }}", JsonSerializer.SerializeObject(team), JsonConvert.SerializeObject(dto), JsonSerializer.SerializeObject(oldTeam), JsonConvert.SerializeObject(oldTeamDto));
+            logger.Debug("Updated team. {{ \"New Entity\": {0} \"New DTO\": {1} \"Original Entity\":{2} \"Original DTO\": {3} }}", JsonSerializer.SerializeObject(team), JsonConvert.SerializeObject(dto), oldTeam, oldTeamDto);
         }
 
         protected static Logger logger = LogManager.GetCurrentClassLogger();

@@ -1,9 +1,9 @@
 // Stand-in for System.DirectoryServices (Mono's copy cannot search Active Directory through a serverless
 // LDAP://DC=... path): DirectoryEntry, the search root of a DirectorySearcher over the stand-in directory
-// (directory.txt).
+// (directory.txt). Dispose releases nothing.
 namespace System.DirectoryServices
 {
-    public class DirectoryEntry
+    public class DirectoryEntry : IDisposable
     {
         private const string Scheme = "LDAP://";
 
@@ -15,6 +15,10 @@ namespace System.DirectoryServices
         }
 
         internal string DistinguishedName { get; }
+
+        public void Dispose()
+        {
+        }
 
         internal static string PathOf(string distinguishedName) => Scheme + distinguishedName;
     }

@@ -1,11 +1,11 @@
 // Stand-in for System.DirectoryServices (Mono's copy cannot search Active Directory through a serverless
 // LDAP://DC=... path): DirectorySearcher over the stand-in directory (directory.txt), with Active
 // Directory's semantics for the two filters that are asked:
-//   (&(anr=NAME))  users and groups whose samAccountName or name begins with NAME;
+//   (&(objectCategory=group)(sAMAccountName=NAME))  the group with that samAccountName, ignoring case;
 //   (&(objectCategory=person)(distinguishedName=USERDN)(memberOf:1.2.840.113556.1.4.1941:=GROUPDN))
 //                  the user with that DN when it is in that group directly or through nested groups.
 // Only objects whose DN ends with the search root's DN are searched. Filter values are read back from
-// their \XX escapes. Any other filter throws NotSupportedException.
+// their \XX escapes. Any other filter throws NotSupportedException. Dispose releases nothing.
 using System.Collections.Specialized;
 using System.DirectoryServices.AccountManagement;
 using System.Linq;
@@ -13,9 +13,9 @@ using System.Text.RegularExpressions;
 
 namespace System.DirectoryServices
 {
-    public class DirectorySearcher
+    public class DirectorySearcher : IDisposable
     {
-        private static readonly Regex AmbiguousNameFilter = new Regex(@"^\(&\(anr=(?<name>[^()]*)\)\)$", RegexOptions.IgnoreCase);
+        private static readonly Regex GroupNameFilter = new Regex(@"^\(&\(objectCategory=group\)\(sAMAccountName=(?<name>[^()]*)\)\)$", RegexOptions.IgnoreCase);
         private static readonly Regex NestedMemberFilter = new Regex(
             @"^\(&\(objectCategory=person\)\(distinguishedName=(?<user>[^()]*)\)\(memberOf:1\.2\.840\.113556\.1\.4\.1941:=(?<group>[^()]*)\)\)$",
             RegexOptions.IgnoreCase);
@@ -37,12 +37,11 @@ namespace System.DirectoryServices
             var filter = Filter ?? string.Empty;
             Func<DirectoryAccount, bool> matches;
 
-            var match = AmbiguousNameFilter.Match(filter);
+            var match = GroupNameFilter.Match(filter);
             if (match.Success)
             {
                 var name = Unescape(match.Groups["name"].Value);
-                matches = a => a.SamAccountName.StartsWith(name, StringComparison.OrdinalIgnoreCase)
-                            || a.Name.StartsWith(name, StringComparison.OrdinalIgnoreCase);
+                matches = a => a.Kind == AccountKind.Group && string.Equals(a.SamAccountName, name, StringComparison.OrdinalIgnoreCase);
             }
             else if ((match = NestedMemberFilter.Match(filter)).Success)
             {
@@ -58,6 +57,10 @@ namespace System.DirectoryServices
 
             var found = DirectoryStore.Current.Accounts.FirstOrDefault(a => PrincipalContext.IsUnder(a.DistinguishedName, _searchRoot.DistinguishedName) && matches(a));
             return found == null ? null : new SearchResult(found, PropertiesToLoad.Cast<string>());
+        }
+
+        public void Dispose()
+        {
         }
 
         private static bool SameDn(string left, string right) => string.Equals(left, right, StringComparison.OrdinalIgnoreCase);

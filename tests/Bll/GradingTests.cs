@@ -39,6 +39,7 @@ namespace SOLLALIO.Galileo.Tests.Bll
         {
             var testing = new QuestionCategory { Id = 1, Name = "Testing" };
             var delivery = new QuestionCategory { Id = 2, Name = "Delivery" };
+            var security = new QuestionCategory { Id = 3, Name = "Security" };
             var teamAssessment = new TeamAssessment
             {
                 Completed = DateTime.UtcNow,
@@ -50,6 +51,7 @@ namespace SOLLALIO.Galileo.Tests.Bll
                     Response(delivery, 1, 1, 0, 2),     // 0 of 2
                     Response(delivery, 0, 2, 0, 2),     // weight 0: counts nothing
                     Response(delivery, 1, 2, 0, 2),     // 2 of 2
+                    Response(security, 1, 99, 0, 1),   // only not applicable: nothing to score
                 }
             };
 
@@ -58,6 +60,7 @@ namespace SOLLALIO.Galileo.Tests.Bll
             Assert.Equal(0.67, results.Single(r => r.CategoryName == "Testing").Score);
             Assert.Equal(0.5, results.Single(r => r.CategoryName == "Delivery").Score);
             Assert.Equal(2, results.Single(r => r.CategoryName == "Delivery").CategoryId);
+            Assert.Equal(0, results.Single(r => r.CategoryName == "Security").Score);
         }
 
         [Fact]

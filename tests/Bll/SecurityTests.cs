@@ -68,12 +68,14 @@ namespace SOLLALIO.Galileo.Tests.Bll
             {
                 new UserSecurityHelper(user).ApplyUserPrincipal(principal);
             }
-            var role = new Role { AuthenticationProviderType = AuthenticationProviderType.ActiveDirectory, AuthenticationProviderIdentifier = @"NA\GalileoReporting" };
+            var role = new Role { AuthenticationProviderType = AuthenticationProviderType.ActiveDirectory, AuthenticationProviderIdentifier = @"NA\GalileoReporting;NA\Galileo" };
 
-            // NA\admin is in GalileoReporting only through GalileoAdmins.
+            // NA\admin is in GalileoReporting only through GalileoAdmins; no group is named
+            // Galileo, though GalileoUsers, which holds NA\admin, begins with it.
             var detail = new UserRoleDetail(user, role, false);
 
             Assert.True(detail.MappedGroupMembership[@"NA\GalileoReporting"]);
+            Assert.False(detail.MappedGroupMembership[@"NA\Galileo"]);
         }
 
         [Fact]

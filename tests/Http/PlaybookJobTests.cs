@@ -75,6 +75,7 @@ namespace SOLLALIO.Galileo.Tests.Http
             john.Send(HttpMethod.Get, "api/playbooks/999999").Expect(HttpStatusCode.NotFound);
             var aliceId = (int)alice.Send(HttpMethod.Get, "api/auth/users/me").Json()["Id"];
             var playbook = john.Send(HttpMethod.Get, $"api/playbooks/{id}").Json();
+            alice.Send(HttpMethod.Put, $"api/playbooks/{id}", playbook).Expect(HttpStatusCode.BadRequest);
             playbook["OwnerId"] = aliceId;
             alice.Send(HttpMethod.Put, $"api/playbooks/{id}", playbook).Expect(HttpStatusCode.BadRequest);
 

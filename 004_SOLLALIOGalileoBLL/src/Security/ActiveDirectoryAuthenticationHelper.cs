@@ -237,54 +237,61 @@ namespace SOLLALIO.Galileo.BLL.Security
 
         private bool UserIsGroupMember(string userDn, string groupSam, string container)
         {
-            var entry = new DirectoryEntry(string.Format("LDAP://{0}", container));
-            var ds = new DirectorySearcher(entry);
-            ds.PropertiesToLoad.Add("");
-
-            ds.Filter = string.Format("(&(anr={0}))", EscapeLdapFilterValue(groupSam));
-            var groupSearch = ds.FindOne();
-            if (groupSearch == null || string.IsNullOrEmpty(groupSearch.Path))
+            using (var entry = new DirectoryEntry(string.Format("LDAP://{0}", container)))
+            using (var ds = new DirectorySearcher(entry))
             {
-                return false;
+                ds.PropertiesToLoad.Add("");
+
+                ds.Filter = string.Format("(&(objectCategory=group)(sAMAccountName={0}))", EscapeLdapFilterValue(groupSam));
+                var groupSearch = ds.FindOne();
+                if (groupSearch == null || string.IsNullOrEmpty(groupSearch.Path))
+                {
+                    return false;
+                }
+
+                var memberSamPath = groupSearch.Path.Replace("LDAP://", "");
+                ds.Filter = string.Format("(&(objectCategory=person)(distinguishedName={0})(memberOf:1.2.840.113556.1.4.1941:={1}))", EscapeLdapFilterValue(userDn), EscapeLdapFilterValue(memberSamPath));
+
+                var result = ds.FindOne();
+                return result != null;
             }
-
-            var memberSamPath = groupSearch.Path.Replace("LDAP://", "");
-            ds.Filter = string.Format("(&(objectCategory=person)(distinguishedName={0})(memberOf:1.2.840.113556.1.4.1941:={1}))", EscapeLdapFilterValue(userDn), EscapeLdapFilterValue(memberSamPath));
-
-            var result = ds.FindOne();
-            return result != null;
         }
 
         private bool UserIsGroupMemberDifferentDomain(string userDn, string userContainer, string groupSam, string groupContainer)
         {
-            var entry = new DirectoryEntry(string.Format("LDAP://{0}", groupContainer));
-            var ds = new DirectorySearcher(entry)
+            using (var entry = new DirectoryEntry(string.Format("LDAP://{0}", groupContainer)))
+            using (var ds = new DirectorySearcher(entry)
             {
                 PropertiesToLoad = { "member" },
-                Filter = string.Format("(&(anr={0}))", EscapeLdapFilterValue(groupSam))
-            };
-            var groupSearch = ds.FindOne();
-            if (groupSearch != null && groupSearch.Properties["member"]?.Count > 0)
+                Filter = string.Format("(&(objectCategory=group)(sAMAccountName={0}))", EscapeLdapFilterValue(groupSam))
+            })
             {
-                var groupMembers = groupSearch.Properties["member"];
-                var uds = new DirectorySearcher(new DirectoryEntry(string.Format("LDAP://{0}", userContainer)));
-                uds.PropertiesToLoad.Add("");
-
-                foreach (var groupUser in groupMembers)
+                var groupSearch = ds.FindOne();
+                if (groupSearch != null && groupSearch.Properties["member"]?.Count > 0)
                 {
-                    if (((string)groupUser).Contains(userContainer) || !((string)groupUser).ToUpper().EndsWith(".GG"))
+                    var groupMembers = groupSearch.Properties["member"];
+                    using (var userEntry = new DirectoryEntry(string.Format("LDAP://{0}", userContainer)))
+                    using (var uds = new DirectorySearcher(userEntry))
                     {
-                        uds.Filter = string.Format("(&(objectCategory=person)(distinguishedName={0})(memberOf:1.2.840.113556.1.4.1941:={1}))",
-                            EscapeLdapFilterValue(userDn), EscapeLdapFilterValue((string)groupUser));
-                        var result = uds.FindOne();
-                        if (result != null)
+                        uds.PropertiesToLoad.Add("");
+
+                        foreach (var groupUser in groupMembers)
                         {
-                            return true;
+                            if (((string)groupUser).Contains(userContainer) || !((string)groupUser).ToUpper().EndsWith(".GG"))
+                            {
+                                uds.Filter = string.Format("(&(objectCategory=person)(distinguishedName={0})(memberOf:1.2.840.113556.1.4.1941:={1}))",
+                                    EscapeLdapFilterValue(userDn), EscapeLdapFilterValue((string)groupUser));
+                                var result = uds.FindOne();
+                                if (result != null)
+                                {
+                                    return true;
+                                }
+                            }
                         }
                     }
                 }
+                return false;
             }
-            return false;
         }
 
         protected static Logger logger = LogManager.GetCurrentClassLogger();

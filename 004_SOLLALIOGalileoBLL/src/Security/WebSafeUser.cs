@@ -149,8 +149,8 @@ namespace SOLLALIO.Galileo.BLL.Security
         /// <param name="user"><see cref="SOLLALIO.Galileo.BLL.Security.User"/> object to be mapped.</param>
         public void MapUser(User user)
         {
-            // Scalar fields are overwritten on each call, but _isAppAdmin is not reset, so mapping
-            // a second user can carry over a true value.
+            // Scalar fields are overwritten on each call, and _isAppAdmin is reset below, so
+            // mapping a second user carries nothing over.
             _id = user.Id;
             _username = user.Username;
             _friendlyName = user.FriendlyName;
@@ -158,8 +158,9 @@ namespace SOLLALIO.Galileo.BLL.Security
             _emailAddress = user.EmailAddress;
             _isActive = user.IsActive;
 
-            // Reset the AppRoles first.
+            // Reset the AppRoles and the admin flag first.
             this.AppRoles.Clear();
+            _isAppAdmin = false;
 
             // Roles are cleared above and rebuilt here, so repeated calls do not duplicate
             // entries.
