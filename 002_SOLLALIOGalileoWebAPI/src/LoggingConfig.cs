@@ -68,7 +68,7 @@ namespace SOLLALIO.Galileo.WebAPI
 
             if (!string.IsNullOrWhiteSpace(logPath))
             {
-                if (!logPath.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
+                if (!logPath.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()) && !logPath.EndsWith(".log"))
                 {
                     logPath += System.IO.Path.DirectorySeparatorChar;
                 }

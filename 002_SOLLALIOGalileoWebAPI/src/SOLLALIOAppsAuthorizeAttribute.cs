@@ -44,9 +44,12 @@ namespace SOLLALIO.Galileo.WebAPI
 
 		protected override bool IsAuthorized(System.Web.Http.Controllers.HttpActionContext actionContext)
 		{
-			if (_identity == null || string.IsNullOrEmpty(_identity.Name))
+			// The identity is read from this request, not from a field: one attribute instance
+			// serves concurrent requests.
+			var identity = actionContext.RequestContext.Principal.Identity;
+			if (!identity.IsAuthenticated || string.IsNullOrEmpty(identity.Name))
 			{
-				throw new InvalidOperationException("Unable to determine user identity. Operation aborted.");
+				return false;
 			}
 
 			try

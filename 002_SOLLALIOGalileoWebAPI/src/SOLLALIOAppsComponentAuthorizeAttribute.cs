@@ -87,9 +87,12 @@ namespace SOLLALIO.Galileo.WebAPI
 
 		protected override bool IsAuthorized(System.Web.Http.Controllers.HttpActionContext actionContext)
 		{
-			if (_identity == null || string.IsNullOrEmpty(_identity.Name))
+			// The identity is read from this request, not from a field: one attribute instance
+			// serves concurrent requests.
+			var identity = actionContext.RequestContext.Principal.Identity;
+			if (!identity.IsAuthenticated || string.IsNullOrEmpty(identity.Name))
 			{
-				throw new InvalidOperationException("Unable to determine user identity. Operation aborted.");
+				return false;
 			}
 
 			try
@@ -107,7 +110,7 @@ namespace SOLLALIO.Galileo.WebAPI
 			try
 			{
 				var user = new User();
-				user.LoadByIdentity(_identity);
+				user.LoadByIdentity(actionContext.RequestContext.Principal.Identity);
 
 				var policyEnforcer = new SecurityPolicyEnforcer();
 				if (!_isIdentified)
@@ -116,7 +119,7 @@ namespace SOLLALIO.Galileo.WebAPI
 				}
 				else
 				{
-					GetIdentifiedValue(actionContext);
+					policyEnforcer.Enforce(user.Username, _privileges, _componentType, GetIdentifiedValue(actionContext));
 				}
 				return true;
 			}

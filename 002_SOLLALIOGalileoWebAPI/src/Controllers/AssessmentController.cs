@@ -111,9 +111,8 @@ namespace SOLLALIO.Galileo.WebAPI.Controllers
                 {
                     // id is not valid.
                     logger.Info("Validation error found while getting team assessment details. Url assessment id = {0} mismatched from team assessment's assessment id = {1}", assessmentId, teamAssessment.AssessmentId);
-                    // An ArgumentException is not one of the mapped types, so a mismatch ends in
-                    // the catch-all and returns 500, not 400.
-                    throw new ArgumentException("Team assessment does not belong to the assessment provided.");
+                    // A mismatch is a validation error, so it returns 400.
+                    throw new RecordValidationException("Team assessment does not belong to the assessment provided.");
                 }
 
                 logger.Debug("Retrieved team assessment for id = {0}", teamAssessmentId);

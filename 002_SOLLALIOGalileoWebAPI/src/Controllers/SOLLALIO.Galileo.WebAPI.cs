@@ -227,23 +227,24 @@ namespace SOLLALIO.Galileo.WebAPI.Controllers {
                     Framework.Logging.LogProvider.Instance.Log(new Framework.Logging.LogEntry(Framework.Logging.LogLevel.Warn, System.DateTime.UtcNow, this.GetType().FullName, 1013, "Attempt to register a new user with an existing users username."));
                     return this.BadRequest("Invalid user specified or the user already exists.");
                 }
-                UserPrincipal principal = AuthHelper.GetUserPrincipal(userData.Username);
                 SOLLALIO.Galileo.BLL.Security.User user = new BLL.Security.User();
                 BLL.Security.UserSecurityHelper secHelper = new BLL.Security.UserSecurityHelper(user);
-                if (SecurityConfig.ForceUserPrincipalResolution) {
-                    secHelper.ApplyUserPrincipal(principal);
-                    user.Save();
-                }
-                else {
-                    user.Username = userData.Username;
-                    user.FriendlyName = userData.FriendlyName;
-                    user.EmailAddress = principal.EmailAddress;
-                    user.IsActive = userData.IsActive;
-                    user.FirstLoginDateUTC = System.DateTime.UtcNow;
-                    user.LastLoginDateUTC = System.DateTime.UtcNow;
-                    user.AuthenticationProviderType = SOLLALIO.Galileo.BLL.Security.AuthenticationProviderType.ActiveDirectory;
-                    user.AuthenticationProviderIdentifier = principal.SamAccountName;
-                    user.Save();
+                using (UserPrincipal principal = AuthHelper.GetUserPrincipal(userData.Username)) {
+                    if (SecurityConfig.ForceUserPrincipalResolution) {
+                        secHelper.ApplyUserPrincipal(principal);
+                        user.Save();
+                    }
+                    else {
+                        user.Username = userData.Username;
+                        user.FriendlyName = userData.FriendlyName;
+                        user.EmailAddress = principal.EmailAddress;
+                        user.IsActive = userData.IsActive;
+                        user.FirstLoginDateUTC = System.DateTime.UtcNow;
+                        user.LastLoginDateUTC = System.DateTime.UtcNow;
+                        user.AuthenticationProviderType = SOLLALIO.Galileo.BLL.Security.AuthenticationProviderType.ActiveDirectory;
+                        user.AuthenticationProviderIdentifier = principal.SamAccountName;
+                        user.Save();
+                    }
                 }
                 secHelper.ApplyDefaultRolePermissions();
                 return this.Ok(user.ToWebSafeUser());
@@ -307,8 +308,6 @@ namespace SOLLALIO.Galileo.WebAPI.Filters {
     [AttributeUsage(AttributeTargets.All, AllowMultiple=false)]
     public class FilterUnhandledExceptionsAttribute : ExceptionFilterAttribute {
         
-        private static Logger _logger;
-        
         private static SOLLALIO.Galileo.WebAPI.Helpers.ServiceConfiguration serviceConfiguration;
         
         public FilterUnhandledExceptionsAttribute() {
@@ -318,17 +317,18 @@ namespace SOLLALIO.Galileo.WebAPI.Filters {
         }
         
         public override void OnException(HttpActionExecutedContext context) {
-            // Logger might be a static logger, the controller mighy have a logger configured with its details
+            // The logger is named after the controller and kept in a local, as requests run concurrently
+            Logger logger;
             try {
-                _logger = LogManager.GetLogger(context.ActionContext.ControllerContext.Controller.GetType().FullName);
-                if ((_logger == null)) {
-                    _logger = LogManager.GetCurrentClassLogger();
+                logger = LogManager.GetLogger(context.ActionContext.ControllerContext.Controller.GetType().FullName);
+                if ((logger == null)) {
+                    logger = LogManager.GetCurrentClassLogger();
                 }
             }
             catch (Exception) {
-                _logger = LogManager.GetCurrentClassLogger();
+                logger = LogManager.GetCurrentClassLogger();
             }
-            _logger.Fatal(context.Exception, "Unhandled exception occurred.");
+            logger.Fatal(context.Exception, "Unhandled exception occurred.");
             if (serviceConfiguration.PreventExcepionLeak) {
                 context.Response = new HttpResponseMessage() {
                     StatusCode = HttpStatusCode.InternalServerError, Content = new StringContent(" Please try again later or contact your system administrator."), ReasonPhrase = "Internal Server Error"};

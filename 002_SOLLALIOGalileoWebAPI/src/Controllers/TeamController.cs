@@ -238,6 +238,7 @@ namespace SOLLALIO.Galileo.WebAPI.Controllers
         {
             try
             {
+                team.Id = id;
                 _teamService.UpdateTeam(team);
                 logger.Info("Updated team with id = {0}", id);
                 return Ok(team);

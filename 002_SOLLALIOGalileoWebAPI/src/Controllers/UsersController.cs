@@ -382,22 +382,22 @@ namespace SOLLALIO.Galileo.WebAPI.Controllers {
 				user.LoadById(id);
 
 				//resolve the selected user principle in Active Directory 
-				UserPrincipal principal = AuthHelper.GetUserPrincipal(user.Username);
-
-				UserSecurityHelper helper = new UserSecurityHelper(user);
-				if (SecurityConfig.ForceUserPrincipalResolution) {
-					helper.ApplyUserPrincipal(principal);
-				}
-				else {
-					user.Username = userData.Username;
-					user.FriendlyName = userData.FriendlyName;
-					user.EmailAddress = userData.EmailAddress;
-					user.FirstLoginDateUTC = DateTime.UtcNow;
-					user.LastLoginDateUTC = DateTime.UtcNow;
-					user.IsActive = userData.IsActive;
-					user.AuthenticationProviderType = AuthenticationProviderType.ActiveDirectory;
-					user.AuthenticationProviderIdentifier = principal.SamAccountName;
-					user.Save();
+				using (UserPrincipal principal = AuthHelper.GetUserPrincipal(user.Username)) {
+					UserSecurityHelper helper = new UserSecurityHelper(user);
+					if (SecurityConfig.ForceUserPrincipalResolution) {
+						helper.ApplyUserPrincipal(principal);
+						user.Save();
+					}
+					else {
+						user.Username = userData.Username;
+						user.FriendlyName = userData.FriendlyName;
+						user.EmailAddress = userData.EmailAddress;
+						user.LastLoginDateUTC = DateTime.UtcNow;
+						user.IsActive = userData.IsActive;
+						user.AuthenticationProviderType = AuthenticationProviderType.ActiveDirectory;
+						user.AuthenticationProviderIdentifier = principal.SamAccountName;
+						user.Save();
+					}
 				}
 
 				return Ok<WebSafeUser>(user.ToWebSafeUser());

@@ -55,7 +55,7 @@ namespace SOLLALIO.Galileo.WebAPI.Helpers
             logEntryObject.Source = logEntry.Source;
             logEntryObject.Message = logEntry.Message;
             logEntryObject.Level = (int)logEntry.Level;
-            logEntryObject.SessionDetails = "{ Username : '" + username + "', Session : '" + sessionId + "' }";
+            logEntryObject.SessionDetails = "{ Username : " + username + ", Session : " + sessionId + " }";
 
             var exceptionText = string.Empty;
 

@@ -107,7 +107,7 @@ namespace SOLLALIO.Galileo.WebAPI.Helpers
         {
             try
             {
-                return ConfigurationManager.AppSettings[settingsKey];
+                return ConfigurationManager.AppSettings[settingsKey] ?? defaultValue;
             }
             catch (Exception)
             {
