@@ -1,8 +1,5 @@
 using System;
 using System.Net.Http;
-using System.Security.Principal;
-using System.Threading;
-using System.Threading.Tasks;
 using System.Web.Http;
 using System.Web.Http.Filters;
 using SOLLALIO.Galileo.BLL.Security;
@@ -11,7 +8,6 @@ namespace SOLLALIO.Galileo.WebAPI
 {
 	public sealed class SOLLALIOAppsAuthorizeAttribute : AuthorizeAttribute
 	{
-		private IIdentity _identity;
 		private PrivilegeOptions _privileges;
 		private ActiveDirectoryAuthenticationHelper AuthHelper;
 		private Config.SecurityConfiguration SecurityConfig;
@@ -22,25 +18,6 @@ namespace SOLLALIO.Galileo.WebAPI
 			SecurityConfig = new Config.SecurityConfiguration();
 			AuthHelper = new ActiveDirectoryAuthenticationHelper(SecurityConfig);
 		}
-
-        public override void OnAuthorization(System.Web.Http.Controllers.HttpActionContext actionContext)
-        {
-            if (actionContext.RequestContext.Principal.Identity.IsAuthenticated)
-            {
-                _identity = actionContext.RequestContext.Principal.Identity;
-            }
-            base.OnAuthorization(actionContext);
-        }
-
-        public override Task OnAuthorizationAsync(System.Web.Http.Controllers.HttpActionContext actionContext, CancellationToken cancellationToken)
-        {
-            if (actionContext.RequestContext.Principal.Identity.IsAuthenticated)
-            {
-                _identity = actionContext.RequestContext.Principal.Identity;
-            }
-
-            return base.OnAuthorizationAsync(actionContext, cancellationToken);
-        }
 
 		protected override bool IsAuthorized(System.Web.Http.Controllers.HttpActionContext actionContext)
 		{

@@ -1,8 +1,5 @@
 using System;
 using System.Net.Http;
-using System.Security.Principal;
-using System.Threading;
-using System.Threading.Tasks;
 using System.Web.Http;
 using System.Web.Http.Controllers;
 using SOLLALIO.Galileo.BLL.Security;
@@ -13,7 +10,6 @@ namespace SOLLALIO.Galileo.WebAPI
 	{
 		protected SecurableComponentType _componentType;
 		protected string _identifier;
-		protected IIdentity _identity;
 		protected bool _isIdentified;
 		protected PrivilegeOptions _privileges;
 		protected ActiveDirectoryAuthenticationHelper AuthHelper;
@@ -40,26 +36,6 @@ namespace SOLLALIO.Galileo.WebAPI
 			SecurityConfig = new Config.SecurityConfiguration();
 			AuthHelper = new ActiveDirectoryAuthenticationHelper(SecurityConfig);
 		}
-
-        public override void OnAuthorization(System.Web.Http.Controllers.HttpActionContext actionContext)
-        {
-            if (actionContext.RequestContext.Principal.Identity.IsAuthenticated)
-            {
-                _identity = actionContext.RequestContext.Principal.Identity;
-            }
-
-            base.OnAuthorization(actionContext);
-        }
-
-        public override Task OnAuthorizationAsync(System.Web.Http.Controllers.HttpActionContext actionContext, CancellationToken cancellationToken)
-        {
-            if (actionContext.RequestContext.Principal.Identity.IsAuthenticated)
-            {
-                _identity = actionContext.RequestContext.Principal.Identity;
-            }
-
-            return base.OnAuthorizationAsync(actionContext, cancellationToken);
-        }
 
 		protected string GetIdentifiedValue(System.Web.Http.Controllers.HttpActionContext actionContext)
 		{
