@@ -7,12 +7,12 @@ cd "$(dirname "$0")"
 root=$(pwd)
 PORT=${PORT:-8080}
 FCGI_PORT=${FCGI_PORT:-9000}
-web=$root/002_SOLLALIOGalileoWebAPI
+web=$root/SOLLALIO.Galileo.WebAPI
 run=${RUN_DIR:-$root/.run}
 export MONO_IOMAP=all
 
 dotnet build SOLLALIO.Galileo.slnx -nologo -v q
-mono stubs/UpdateDatabase/bin/Debug/net48/UpdateDatabase.exe "$web/App_Data/Galileo.sqlite" 001_SOLLALIOGalileoData/Schema/schema.sql
+mono stubs/UpdateDatabase/bin/Debug/net48/UpdateDatabase.exe "$web/App_Data/Galileo.sqlite" SOLLALIO.Galileo.Data/Schema/schema.sql
 
 mkdir -p "$run" "$web/App_Data/Logs"
 sed -e "s|@RUN@|$run|g" -e "s|@PORT@|$PORT|g" -e "s|@FCGI_PORT@|$FCGI_PORT|g" -e "s|@ROOT@|$web|g" \
