@@ -49,7 +49,7 @@ namespace SOLLALIO.Framework.Data
         #endregion Constructors
 
 
-        #region Public Mthodes
+        #region Public Methods
 
         /// <summary>
         /// Parses the specified <see cref="Expression"/> into an equivalent <see cref="Expression"/>.
@@ -61,7 +61,7 @@ namespace SOLLALIO.Framework.Data
             return Visit(expr);
         }
 
-        #endregion Public Mthodes
+        #endregion Public Methods
 
 
         #region Protected Methods

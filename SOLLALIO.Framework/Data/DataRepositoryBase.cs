@@ -194,11 +194,11 @@ namespace SOLLALIO.Framework.Data
             {
                 // Registered includes are applied before the predicate, so the first match already
                 // carries its related data.
-                var result = (T)QueryInclude(context.Set<T>()).FirstOrDefault(predicate);
+                var result = QueryInclude(context.Set<T>()).FirstOrDefault(predicate);
 
                 // A matched record with Id 0 or below is reported the same as no match, by
                 // returning null.
-                return ((result != null) && (result?.Id > 0) ? result : default(T));
+                return ((result != null) && (result.Id > 0) ? result : default(T));
             }
         }
 
@@ -214,7 +214,7 @@ namespace SOLLALIO.Framework.Data
             {
                 // The includes are applied here too, so IncludeRelated = false is the only way to
                 // fetch without related data.
-                return (List<T>)QueryInclude(context.Set<T>()).ToList();
+                return QueryInclude(context.Set<T>()).ToList();
             }
         }
 
@@ -231,7 +231,7 @@ namespace SOLLALIO.Framework.Data
             {
                 // The predicate is an expression tree translated by Entity Framework, so it may
                 // use only members and methods that the provider can translate.
-                return (List<T>)QueryInclude(context.Set<T>()).Where(predicate).ToList();
+                return QueryInclude(context.Set<T>()).Where(predicate).ToList();
             }
         }
 

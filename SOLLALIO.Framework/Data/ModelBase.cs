@@ -199,9 +199,7 @@ namespace SOLLALIO.Framework.Data
             if (otherModel == null)
                 return false;
 
-            bool equal = Equals(otherModel);
-
-            return equal;
+            return Equals(otherModel);
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace SOLLALIO.Framework.Extensions
         /// </summary>
         public static bool IsModelPopulated<T>(this T model) where T : ModelBase
         {
-            return model != null && model != null && model.Id > 0;
+            return model != null && model.Id > 0;
         }
     }
 }

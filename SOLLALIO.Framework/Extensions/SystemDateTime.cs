@@ -8,7 +8,7 @@ namespace SOLLALIO.Framework.Extensions
         /// Earliest date the SQL Server datetime type accepts; DateTime.MinValue is mapped to it on
         /// the way in.
         /// </summary>
-        public static readonly DateTime SqlServerInstant = new DateTime(1753, 1, 1);
+        public static readonly DateTime SqlServerMinValue = new DateTime(1753, 1, 1);
 
         public static DateTime FromSqlServer(this DateTime dateTime)
         {
@@ -34,7 +34,7 @@ namespace SOLLALIO.Framework.Extensions
         {
             if (dateTime == DateTime.MinValue)
             {
-                return SqlServerInstant;
+                return SqlServerMinValue;
             }
             return dateTime;
         }
