@@ -9,10 +9,10 @@ namespace SOLLALIO.Galileo.Entity.Helpers
     /// </summary>
     public class RequiredIfNotEqualAttribute : RequiredAttribute
     {
-        public RequiredIfNotEqualAttribute(string propertyName, object desiredvalue)
+        public RequiredIfNotEqualAttribute(string propertyName, object desiredValue)
         {
             PropertyName = propertyName;
-            DesiredValue = desiredvalue;
+            DesiredValue = desiredValue;
         }
 
         private object DesiredValue { get; set; }
@@ -28,11 +28,10 @@ namespace SOLLALIO.Galileo.Entity.Helpers
             var instance = context.ObjectInstance;
             var type = instance.GetType();
             // Throws if no public property has that name, because GetProperty then returns null.
-            var propertyvalue = type.GetProperty(PropertyName).GetValue(instance, null)?.ToString();
-            // True when the values differ, even though it is named equal; the Required check then
-            // runs.
-            var equal = (propertyvalue != DesiredValue?.ToString());
-            if (equal)
+            var propertyValue = type.GetProperty(PropertyName).GetValue(instance, null)?.ToString();
+            // True when the values differ; the Required check then runs.
+            var valuesDiffer = (propertyValue != DesiredValue?.ToString());
+            if (valuesDiffer)
             {
                 return base.IsValid(value, context);
             }

@@ -31,7 +31,7 @@ namespace SOLLALIO.Galileo.Entity.Security
         private bool _isAdmin;
         private bool _isComponentRole;
         private string _name;
-        private ICollection<Permission> _permsissions;
+        private ICollection<Permission> _permissions;
         private ICollection<User> _users;
 
         #endregion Fields
@@ -46,7 +46,7 @@ namespace SOLLALIO.Galileo.Entity.Security
             // Both collections start empty so users and permissions can be added to a new role
             // before it is saved.
             _users = new Collection<User>();
-            _permsissions = new Collection<Permission>();
+            _permissions = new Collection<Permission>();
         }
 
         #endregion Constructor
@@ -183,14 +183,14 @@ namespace SOLLALIO.Galileo.Entity.Security
         /// </summary>
         public ICollection<Permission> Permissions
         {
-            get { return (_permsissions); }
+            get { return (_permissions); }
             set
             {
                 // A notification is raised only when a different collection object is assigned;
                 // edits inside the collection raise none.
-                if (object.ReferenceEquals(_permsissions, value) == false)
+                if (object.ReferenceEquals(_permissions, value) == false)
                 {
-                    _permsissions = value;
+                    _permissions = value;
                     NotifyPropertyChanged("Permissions");
                 }
             }
