@@ -34,7 +34,7 @@ namespace SOLLALIO.Galileo.Config
 
         #region methods
 
-         public abstract void LoadFromConfiguration();
+        public abstract void LoadFromConfiguration();
 
         /// <summary>
         /// Retrieves the specified config value from the active app.config. Returns the specified default value if any errors are encountered when retrieving specified key.
