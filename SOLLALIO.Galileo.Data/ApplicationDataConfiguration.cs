@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 namespace SOLLALIO.Galileo.Data
 {
     /// <summary>
-    /// Provides easier accessor to message modify configuration settings found in SOLLALIO.Config.dll.config
+    /// Provides easier access to the data configuration settings found in SOLLALIO.Config.dll.config
     /// </summary>
     [ExcludeFromCodeCoverage]
     internal class ApplicationDataConfiguration
@@ -42,10 +42,10 @@ namespace SOLLALIO.Galileo.Data
 
         #region Public Properties
 
-        #region IDataConfiguration Interface
+        #region Configuration Settings
 
         /// <summary>
-        /// Production action specifications.
+        /// Production environment flag.
         /// </summary>
         private bool _environmentIsProduction = true;
 
@@ -77,7 +77,7 @@ namespace SOLLALIO.Galileo.Data
 
         private bool _seedDebugEnabled;
         /// <summary>
-        /// Logging specifications.
+        /// Seed debugging flag.
         /// </summary>
         public bool SeedDebugEnabled
         {
@@ -99,7 +99,7 @@ namespace SOLLALIO.Galileo.Data
             set { _verboseValidationErrorsEnabled = value; }
         }
 
-        #endregion IDataConfiguration Interface
+        #endregion Configuration Settings
 
         #endregion Public Properties
 

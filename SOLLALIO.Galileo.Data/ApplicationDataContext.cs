@@ -29,7 +29,7 @@ namespace SOLLALIO.Galileo.Data
         #region Constructor(s)
 
         /// <summary>
-        /// Constructor for site security database context usig default naming convention.
+        /// Constructor for site security database context using default naming convention.
         /// </summary>
         public ApplicationDataContext()
             : this("name=ApplicationContextConnectionString")
@@ -315,7 +315,7 @@ namespace SOLLALIO.Galileo.Data
                 }
                 catch (Exception ex)
                 {
-                    LogProvider.Instance.Log(new LogEntry(LogLevel.Error, DateTime.UtcNow, GetType().FullName, 1000, string.Format("Error setting SecurityDataContext initializer."), ex));
+                    LogProvider.Instance.Log(new LogEntry(LogLevel.Error, DateTime.UtcNow, GetType().FullName, 1000, "Error setting SecurityDataContext initializer.", ex));
                     // "throw ex" resets the stack trace to this line.
                     throw ex;
                 }

@@ -1,3 +1,4 @@
+using SOLLALIO.Framework.Logging;
 using SOLLALIO.Galileo.Entity;
 using SOLLALIO.Galileo.Entity.Security;
 using System.Data.Entity;
@@ -23,7 +24,7 @@ namespace SOLLALIO.Galileo.Data.Migrations
             // EF6 stores this key with each row of the migrations history table. Changing it makes
             // existing history rows unmatched, so EF treats the database as having no migrations
             // applied.
-            ContextKey = $"SOLLALIO.ChemApps.Data.ApplicationDataContext";
+            ContextKey = "SOLLALIO.ChemApps.Data.ApplicationDataContext";
         }
 
         /// <summary>
@@ -55,7 +56,7 @@ namespace SOLLALIO.Galileo.Data.Migrations
             SeedTeams(context);
             SeedCategories(context);
             SeedDevOpsAssessmentQuestionsAndAnswers(context);
-            SeedScrumAssessmentQuestionAndAnswers(context);
+            SeedScrumAssessmentQuestionsAndAnswers(context);
             SeedDojoAssessmentQuestionsAndAnswers(context);
         }
 
@@ -72,10 +73,10 @@ namespace SOLLALIO.Galileo.Data.Migrations
                 return;
             }
 
-            // EventId 99999999 is the identity of the seeded row. Line 61 and the AddOrUpdate key
-            // at 69 must use the same value, or reruns add duplicates.
+            // EventId 99999999 is the identity of the seeded row. This lookup, the assignment below
+            // and the AddOrUpdate key must use the same value, or reruns add duplicates.
             var existing = context.ApplicationLogEntries.FirstOrDefault(e => e.EventId == 99999999);
-            if (existing == null || existing == null)
+            if (existing == null)
             {
                 existing = new ApplicationLogEntry();
             }
@@ -86,10 +87,10 @@ namespace SOLLALIO.Galileo.Data.Migrations
             existing.Source = "Database Seeding";
             existing.SessionDetails = "";
             existing.Message = "This is a seeded application log entry.";
-            existing.Level = 4;
+            existing.Level = (int)LogLevel.Information;
             existing.Exception = string.Empty;
 
-            // Matched on EventId rather than the primary key. A fresh object from line 58 is
+            // Matched on EventId rather than the primary key. A fresh object from the null check is
             // inserted, and an existing match is updated in place.
             context.ApplicationLogEntries.AddOrUpdate(e => e.EventId, new ApplicationLogEntry[] {existing});
 
@@ -110,7 +111,7 @@ namespace SOLLALIO.Galileo.Data.Migrations
             // Keyed by Name, which is the enum member's ToString(). Renaming an enum member
             // inserts a new permission row and leaves the old one behind.
             context.Permissions.AddOrUpdate(p => p.Name, permissions.ToArray());
-            // This save must happen before line 87, which reads context.Permissions. Without it, a
+            // This save must happen before the roles below read context.Permissions. Without it, a
             // fresh database would give the Administrator role an empty permission list.
             context.SaveChanges();
 
@@ -140,8 +141,8 @@ namespace SOLLALIO.Galileo.Data.Migrations
         }
 
         /// <summary>
-        /// Assessment Name is both the AddOrUpdate key and the string the question steps search for
-        /// at lines 145, 427 and 495. A rename here must be copied to those lookups, or the
+        /// Assessment Name is both the AddOrUpdate key and the string the three question steps
+        /// search for. A rename here must be copied to those lookups, or the
         /// question seeding throws.
         /// </summary>
         private void SeedAssessments(ApplicationDataContext context)
@@ -209,14 +210,14 @@ namespace SOLLALIO.Galileo.Data.Migrations
             // AssessmentId below throw.
             Assessment assessment = context.Assessments.FirstOrDefault(x => x.Name.Equals("Dev Ops Playbook Assessment"));
 
-            // Each CategoryId expression queries the database separately. There are 34 questions
-            // here, so a rerun issues 34 category lookups.
+            // Each CategoryId expression queries the database separately. There are 33 questions
+            // here, so a rerun issues 33 category lookups.
             List<Question> questions = new List<Question>()
             {
                 new Question()
                 {
-                    // Question Text forms part of the upsert key at line 421. Editing a question's
-                    // text inserts a new question rather than updating the old one.
+                    // Question Text forms part of the upsert key at the end of this method. Editing
+                    // a question's text inserts a new question rather than updating the old one.
                     Text = "Source code management  (SCM) use",
                     CategoryId = context.QuestionCategories.FirstOrDefault(x => x.Name == "Continous Integration").Id,
                     Order = 0,
@@ -501,7 +502,7 @@ namespace SOLLALIO.Galileo.Data.Migrations
         /// Same pattern as the DevOps step: look up the assessment, build questions with category
         /// lookups, append "Not Applicable", then upsert.
         /// </summary>
-        private void SeedScrumAssessmentQuestionAndAnswers(ApplicationDataContext context)
+        private void SeedScrumAssessmentQuestionsAndAnswers(ApplicationDataContext context)
         {
             // Must equal the Name seeded in SeedAssessments, or assessment is null and the first
             // AssessmentId access throws.

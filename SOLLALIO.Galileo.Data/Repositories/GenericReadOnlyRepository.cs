@@ -63,7 +63,7 @@ namespace SOLLALIO.Galileo.Data.Repositories
         /// </summary>
         public void Dispose()
         {
-            logger.Debug($"Dispose");
+            logger.Debug("Dispose");
 
             this.Dispose(true);
             GC.SuppressFinalize(this);

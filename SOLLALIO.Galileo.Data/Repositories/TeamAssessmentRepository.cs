@@ -39,12 +39,10 @@ namespace SOLLALIO.Galileo.Data.Repositories
             // so the team's assessments are loaded into the context first and fill in the
             // TeamAssessments of the assessments read below.
             this.context.Set<TeamAssessment>().Where(ta => ta.TeamId == teamId).Load();
-            var assessments = this.context
+            return this.context
                 .Assessments
                 .Where(a => a.IsEnabled)
                 .OrderBy(a => a.TeamAssessments.Where(ta => ta.TeamId == teamId).Min(ta => ta.Completed ?? DateTime.MinValue)).ThenBy(a => a.Name);
-
-            return assessments;
         }
 
         /// <summary>

@@ -17,8 +17,7 @@ namespace SOLLALIO.Galileo.Data.Security
         #region Private Fields
 
         /// <summary>
-        /// Held as the concrete factory so each write method can open its own context and cast it
-        /// to ApplicationDataContext.
+        /// Held as the concrete factory so each write method can open its own ApplicationDataContext.
         /// </summary>
         private readonly ApplicationDataContextFactory _applicationContextFactory;
 
@@ -114,7 +113,7 @@ namespace SOLLALIO.Galileo.Data.Security
         {
             // A fresh context is used so Permission and Role are tracked together. The
             // many-to-many link is saved only when both belong to the same context.
-            using (ApplicationDataContext siteSecurityDataContext = (ApplicationDataContext)_applicationContextFactory.CreateContext())
+            using (ApplicationDataContext siteSecurityDataContext = _applicationContextFactory.CreateContext())
             {
                 // QueryInclude applies the registered Roles include. Without it, Roles would be
                 // unloaded because lazy loading has no proxies.
@@ -180,7 +179,7 @@ namespace SOLLALIO.Galileo.Data.Security
         /// <exception cref="ArgumentException">Thrown if the specified permission does not exist or could not be found.</exception>
         public void ClearRoles(int permissionId)
         {
-            using (ApplicationDataContext siteSecurityDataContext = (ApplicationDataContext)_applicationContextFactory.CreateContext())
+            using (ApplicationDataContext siteSecurityDataContext = _applicationContextFactory.CreateContext())
             {
                 // Roles must be loaded for Clear to remove the join rows; an unloaded collection
                 // would clear nothing.
@@ -232,8 +231,8 @@ namespace SOLLALIO.Galileo.Data.Security
                 throw new ArgumentOutOfRangeException("permissionId");
             }
 
-            // Uses the base Get, which presumably applies the registered includes, so Roles is
-            // loaded before the context is gone.
+            // Uses the base Get, which applies the registered includes, so Roles is loaded before
+            // the context is gone.
             Permission permission = this.Get(r => r.Id == permissionId);
 
             if (!permission.IsModelPopulated())
@@ -312,7 +311,7 @@ namespace SOLLALIO.Galileo.Data.Security
         /// <exception cref="ArgumentException">Thrown if the specified role does not exist or could not be found.</exception>
         public void RemoveRole(int permissionId, int roleId)
         {
-            using (ApplicationDataContext siteSecurityDataContext = (ApplicationDataContext)_applicationContextFactory.CreateContext())
+            using (ApplicationDataContext siteSecurityDataContext = _applicationContextFactory.CreateContext())
             {
                 Permission permission = QueryInclude(siteSecurityDataContext.Permissions).FirstOrDefault(p => p.Id == permissionId);
                 Role role = siteSecurityDataContext.Roles.Find(roleId);

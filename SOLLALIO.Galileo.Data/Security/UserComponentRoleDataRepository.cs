@@ -170,7 +170,7 @@ namespace SOLLALIO.Galileo.Data.Security
         {
             return Task.Run(() =>
             {
-                 SetRole(userComponentRoleId, roleId);
+                SetRole(userComponentRoleId, roleId);
             });
         }
 

@@ -43,22 +43,22 @@ namespace SOLLALIO.Galileo.Data.Security
         /// <summary>
         /// Gets user based on a unique provider identifier.
         /// </summary>
-        /// <param name="providerIdentitfier"></param>
+        /// <param name="providerIdentifier"></param>
         /// <returns></returns>
-        public virtual User GetByProviderIdentifier(string providerIdentitfier)
+        public virtual User GetByProviderIdentifier(string providerIdentifier)
         {
             // An empty identifier also raises ArgumentNullException, not ArgumentException.
-            if (string.IsNullOrEmpty(providerIdentitfier))
-                throw new ArgumentNullException("providerIdentitfier");
+            if (string.IsNullOrEmpty(providerIdentifier))
+                throw new ArgumentNullException("providerIdentifier");
 
-            return this.Get(r => r.AuthenticationProviderIdentifier == providerIdentitfier);
+            return this.Get(r => r.AuthenticationProviderIdentifier == providerIdentifier);
         }
 
-        public virtual Task<User> GetByProviderIdentifierAsync(string providerIdentitfier)
+        public virtual Task<User> GetByProviderIdentifierAsync(string providerIdentifier)
         {
             // Task.Run only moves the synchronous query to a thread-pool thread; the database call
             // itself is not asynchronous. The same holds for every Async wrapper in this class.
-            return Task.Run(() => GetByProviderIdentifier(providerIdentitfier));
+            return Task.Run(() => GetByProviderIdentifier(providerIdentifier));
         }
 
         /// <summary>
