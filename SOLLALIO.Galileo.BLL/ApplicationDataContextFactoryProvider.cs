@@ -5,7 +5,7 @@ namespace SOLLALIO.Galileo.BLL
     using Galileo.Data;
 
     /// <summary>
-    /// Provides an ApplicationDataContextFacotry for BLL objects that need to retrieve and save data.
+    /// Provides an ApplicationDataContextFactory for BLL objects that need to retrieve and save data.
     /// This provider can be initialized with an alternative factory, but if not is initialized with a basic ApplicationDataContextFactory
     /// </summary>
     public class ApplicationDataContextFactoryProvider

@@ -55,7 +55,7 @@ namespace SOLLALIO.Galileo.BLL
 
         #region Public Properties
 
-        public  int EventId
+        public int EventId
         {
             get
             {
@@ -75,7 +75,7 @@ namespace SOLLALIO.Galileo.BLL
             }
         }
 
-        public  string Exception
+        public string Exception
         {
             get
             {
@@ -94,7 +94,7 @@ namespace SOLLALIO.Galileo.BLL
             }
         }
 
-        public  int Level
+        public int Level
         {
             get
             {
@@ -111,7 +111,7 @@ namespace SOLLALIO.Galileo.BLL
             }
         }
 
-        public  string Message
+        public string Message
         {
             get
             {
@@ -128,7 +128,7 @@ namespace SOLLALIO.Galileo.BLL
             }
         }
 
-        public  string SessionDetails
+        public string SessionDetails
         {
             get
             {
@@ -145,7 +145,7 @@ namespace SOLLALIO.Galileo.BLL
             }
         }
 
-        public  string Source
+        public string Source
         {
             get
             {
@@ -162,7 +162,7 @@ namespace SOLLALIO.Galileo.BLL
             }
         }
 
-        public  DateTime Timestamp
+        public DateTime Timestamp
         {
             get
             {

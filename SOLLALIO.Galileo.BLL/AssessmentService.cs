@@ -311,9 +311,9 @@ namespace SOLLALIO.Galileo.BLL
 
         private IEnumerable<Question> GetAssessmentQuestions(int assessmentId)
         {
-            var asssesment = _assessmentRepository.GetOne(a => a.Id.Equals(assessmentId), includeProperties: "Questions.Answers,Questions.Category");
+            var assessment = _assessmentRepository.GetOne(a => a.Id.Equals(assessmentId), includeProperties: "Questions.Answers,Questions.Category");
 
-            return asssesment.Questions;
+            return assessment.Questions;
         }
 
         private TeamAssessment GetInProgressTeamAssessmentForUser(int assessmentId, int teamId)

@@ -216,7 +216,7 @@ namespace SOLLALIO.Galileo.BLL
         /// <returns>A collection of data transfer objects of playbooks.</returns>
         public IEnumerable<PlaybookDTO> GetAll()
         {
-            var user           = _userService.GetCurrentUser();
+            var user = _userService.GetCurrentUser();
             Expression<Func<Playbook, bool>> expression;
 
             if (UserHasPermissionToViewAllPlaybooks())
@@ -229,15 +229,15 @@ namespace SOLLALIO.Galileo.BLL
                                && x.TeamAssessment.Team.Users.Select(u => u.Id).Contains(user.Id);
             }
 
-            var entities       = _playbookRepository.Get(expression,
+            var entities = _playbookRepository.Get(expression,
                 x => x.OrderBy(p => p.TeamAssessment.Team.Name),
                 "Owner,Creator,TeamAssessment.Team.Users,TeamAssessment.Assessment,Commitments.Category");
             
             return entities.Select(p =>
             {
                 var dto = PlaybookMapper.Convert(p);
-                dto.TeamAssessment       = null;
-                dto.IsOwnedByMe          = user.Id == p.Owner.Id;
+                dto.TeamAssessment = null;
+                dto.IsOwnedByMe = user.Id == p.Owner.Id;
                 dto.WasCreatedByMe = user.Id == p.Creator.Id;
                 return dto;
             });
@@ -292,14 +292,14 @@ namespace SOLLALIO.Galileo.BLL
         {
             var currentUser = _userService.GetCurrentUser();
             
-            var includePaths  = "Owner, Creator, TeamAssessment.Team.Users, TeamAssessment.Assessment, TeamAssessment.Owner, TeamAssessment.Responses.Question.Category, TeamAssessment.Responses.Question.Answers, Commitments";
-            var entity        = _playbookRepository.GetOne(x=>x.Id.Equals(id), includePaths);
+            var includePaths = "Owner, Creator, TeamAssessment.Team.Users, TeamAssessment.Assessment, TeamAssessment.Owner, TeamAssessment.Responses.Question.Category, TeamAssessment.Responses.Question.Answers, Commitments";
+            var entity = _playbookRepository.GetOne(x=>x.Id.Equals(id), includePaths);
             if (entity == null)
             {
                 throw new RecordNotFoundException("Playbook does not exist");
             }
 
-            if (!hasPermissionToViewPlaybook(entity, currentUser))
+            if (!HasPermissionToViewPlaybook(entity, currentUser))
             {
                 throw new RecordValidationException("You do not have permission to view this playbook.");
             }
@@ -415,7 +415,7 @@ namespace SOLLALIO.Galileo.BLL
         {
             var user = _userService.GetCurrentUser();
 
-            var entity   = _playbookRepository.GetOne(x => x.Id.Equals(dto.Id), "Commitments");
+            var entity = _playbookRepository.GetOne(x => x.Id.Equals(dto.Id), "Commitments");
             var originalEntity = entity;
             var originalDto = dto;
 
@@ -508,7 +508,7 @@ namespace SOLLALIO.Galileo.BLL
         /// <param name="playbook">The playbook to access control on.</param>
         /// <param name="user">The user to attempt to get permission for.</param>
         /// <returns>A boolean value indicating permission to view the playbook.</returns>
-        private bool hasPermissionToViewPlaybook(Playbook playbook, User user)
+        private bool HasPermissionToViewPlaybook(Playbook playbook, User user)
         {
             return playbook.TeamAssessment.Team.Users.Select(u => u.Id).Contains(user.Id) 
                 || UserHasPermissionToViewAllPlaybooks();
@@ -556,11 +556,11 @@ namespace SOLLALIO.Galileo.BLL
         {
             var roles = _userService.GetCurrentUserRoles();
 
-            var isAdmin = roles.Any(x => x.Permissions.Any(p => p.Name == Permissions.PLAYBOOK_OWNER.ToString() && p.Privileges == Entity.Security.Permission.ValidPermissions.Write));
-            var canManageOwners = roles.Any(x => x.Permissions.Any(p => p.Name == Permissions.PLAYBOOK_OWNER.ToString())
+            var canManageOwners = roles.Any(x => x.Permissions.Any(p => p.Name == Permissions.PLAYBOOK_OWNER.ToString() && p.Privileges == Entity.Security.Permission.ValidPermissions.Write));
+            var isAdmin = roles.Any(x => x.Permissions.Any(p => p.Name == Permissions.PLAYBOOK_OWNER.ToString())
                 && x.IsAdmin);
 
-            return isAdmin || canManageOwners;
+            return canManageOwners || isAdmin;
         }
 
         /// <summary>

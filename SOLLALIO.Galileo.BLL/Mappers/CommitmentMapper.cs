@@ -20,7 +20,7 @@ namespace SOLLALIO.Galileo.BLL.Mappers
             entity.Description = dto.Description;
             entity.DueDate = dto.DueDate;
             entity.Name = dto.Name;
-            // Status values other than Complete and InProgress all map to NotStarted.
+            // Status values other than Complete and InProgress all map to PLANNED.
             entity.Status = Convert(dto.Status);
             entity.QuestionId = dto.QuestionId;
 

@@ -159,10 +159,10 @@ namespace SOLLALIO.Galileo.BLL.Security
             }
             catch { }
 
-            var e = user.GetGroups().Select(g => g.Sid);
-            if (!e.Contains(group.Sid))
+            var groupSidList = user.GetGroups().Select(g => g.Sid);
+            if (!groupSidList.Contains(group.Sid))
             {
-                return e.Intersect(group.GetMembers().Select(g => g.Sid)).Any();
+                return groupSidList.Intersect(group.GetMembers().Select(g => g.Sid)).Any();
             }
             return true;
         }
@@ -249,8 +249,8 @@ namespace SOLLALIO.Galileo.BLL.Security
                     return false;
                 }
 
-                var memberSamPath = groupSearch.Path.Replace("LDAP://", "");
-                ds.Filter = string.Format("(&(objectCategory=person)(distinguishedName={0})(memberOf:1.2.840.113556.1.4.1941:={1}))", EscapeLdapFilterValue(userDn), EscapeLdapFilterValue(memberSamPath));
+                var groupDn = groupSearch.Path.Replace("LDAP://", "");
+                ds.Filter = string.Format("(&(objectCategory=person)(distinguishedName={0})(memberOf:1.2.840.113556.1.4.1941:={1}))", EscapeLdapFilterValue(userDn), EscapeLdapFilterValue(groupDn));
 
                 var result = ds.FindOne();
                 return result != null;

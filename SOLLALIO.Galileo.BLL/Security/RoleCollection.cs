@@ -67,10 +67,10 @@ namespace SOLLALIO.Galileo.BLL.Security
                 throw new InvalidOperationException("Unable to cast generic repository to a strongly typed RoleDataRepository  instance.");
 
             //Now, we can call our Exists method in the repository.
-            Entity.Security.Role user = repo.GetByName(roleName);
+            Entity.Security.Role role = repo.GetByName(roleName);
             // A role that comes back with Id 0 counts as not existing, as does a null result. Only
             // a stored role with a nonzero Id returns true.
-            if (user != null && user.Id != 0)
+            if (role != null && role.Id != 0)
                 return true;
             else
                 return false;
@@ -79,14 +79,14 @@ namespace SOLLALIO.Galileo.BLL.Security
         /// <summary>
         /// Checks to see if the supplied role name exists in the system, asynchronously.
         /// </summary>
-        /// <param name="rolename">Role name string to check.</param>
+        /// <param name="roleName">Role name string to check.</param>
         /// <returns>True if role name already exists; otherwise, false.</returns>
-        public Task<bool> RoleNameExistsAsync(string rolename)
+        public Task<bool> RoleNameExistsAsync(string roleName)
         {
             // Runs on the thread pool. Exceptions surface when the task is awaited.
             return Task.Run<bool>(() =>
             {
-                return this.RoleNameExists(rolename);
+                return this.RoleNameExists(roleName);
             });
         }
         /// <summary>

@@ -98,7 +98,7 @@ namespace SOLLALIO.Galileo.BLL.Security
             // An empty username is refused at once, and OnUnauthorized is not raised for it.
             if (String.IsNullOrEmpty(username))
             {
-                throw new UnauthorizedAccessException("User does not have sufficient privilege to perform that task.");
+                throw new UnauthorizedAccessException(SecurityMessages.SecurityUnauthorizedMessage);
             }
 
             //Get the user account and establish appropriate login, role, and privilege state.
@@ -109,7 +109,7 @@ namespace SOLLALIO.Galileo.BLL.Security
             bool privilegeAccess = false;
             // Only a loaded, active user with a positive Id is checked. Every other user falls
             // through to the refusal below.
-            if (user != null && user != null && user.Id > 0 && user.IsActive)
+            if (user != null && user.Id > 0 && user.IsActive)
             {
                 //1.  User privilege check component/service level
                 IEnumerable<UserComponentRole> ucr = user.GetComponentRoles().Where(u => u.ComponentType == componentType);
@@ -143,7 +143,7 @@ namespace SOLLALIO.Galileo.BLL.Security
                 // The event is raised before the throw, so handlers run before the exception
                 // reaches the caller.
                 NotifyUnauthorized();
-                throw new UnauthorizedAccessException("User does not have sufficient privilege to perform that task.");
+                throw new UnauthorizedAccessException(SecurityMessages.SecurityUnauthorizedMessage);
             }
         }
 
@@ -199,7 +199,7 @@ namespace SOLLALIO.Galileo.BLL.Security
         {
             if (String.IsNullOrEmpty(username))
             {
-                throw new UnauthorizedAccessException("User does not have sufficient privilege to perform that task.");
+                throw new UnauthorizedAccessException(SecurityMessages.SecurityUnauthorizedMessage);
             }
 
             //Get the user account and establish appropriate login, role, and privilege state.
@@ -208,7 +208,7 @@ namespace SOLLALIO.Galileo.BLL.Security
 
             //Assume failure first
             bool privilegeAccess = false;
-            if (user != null && user != null && user.Id > 0 && user.IsActive)
+            if (user != null && user.Id > 0 && user.IsActive)
             {
                 //1.  User privilege check component/service level
                 IEnumerable<UserComponentRole> ucr = user.GetComponentRoles().Where(u => u.ComponentType == componentType);
@@ -237,7 +237,7 @@ namespace SOLLALIO.Galileo.BLL.Security
             {
                 // Handlers are notified and then the refusal is thrown.
                 NotifyUnauthorized();
-                throw new UnauthorizedAccessException("User does not have sufficient privilege to perform that task.");
+                throw new UnauthorizedAccessException(SecurityMessages.SecurityUnauthorizedMessage);
             }
         }
 
@@ -265,7 +265,7 @@ namespace SOLLALIO.Galileo.BLL.Security
         {
             if (String.IsNullOrEmpty(username))
             {
-                throw new UnauthorizedAccessException("User does not have sufficient privilege to perform that task.");
+                throw new UnauthorizedAccessException(SecurityMessages.SecurityUnauthorizedMessage);
             }
 
             //Get the user account and establish appropriate login, role, and privilege state.
@@ -274,7 +274,7 @@ namespace SOLLALIO.Galileo.BLL.Security
 
             //Assume failure first
             bool privilegeAccess = false;
-            if (user != null && user != null && user.Id > 0 && user.IsActive)
+            if (user != null && user.Id > 0 && user.IsActive)
             {
                 //1.  User privilege check component/service level
                 IEnumerable<UserComponentRole> ucr = user.GetComponentRoles().Where(u => u.ComponentType == componentType);
@@ -300,7 +300,7 @@ namespace SOLLALIO.Galileo.BLL.Security
             if (!privilegeAccess)
             {
                 NotifyUnauthorized();
-                throw new UnauthorizedAccessException("User does not have sufficient privilege to perform that task.");
+                throw new UnauthorizedAccessException(SecurityMessages.SecurityUnauthorizedMessage);
             }
         }
 
@@ -325,7 +325,7 @@ namespace SOLLALIO.Galileo.BLL.Security
         {
             if (String.IsNullOrEmpty(username))
             {
-                throw new UnauthorizedAccessException("User does not have sufficient privilege to perform that task.");
+                throw new UnauthorizedAccessException(SecurityMessages.SecurityUnauthorizedMessage);
             }
 
             //Get the user account and establish appropriate login, role, and privilege state.
@@ -336,7 +336,7 @@ namespace SOLLALIO.Galileo.BLL.Security
             bool privilegeAccess = false;
             // This system-wide check uses GetRoles, not the component roles, so component-only
             // roles do not count here.
-            if (user != null && user != null && user.Id > 0 && user.IsActive)
+            if (user != null && user.Id > 0 && user.IsActive)
             {
                 //Iterate through all roles
                 foreach (Role role in user.GetRoles())
@@ -360,7 +360,7 @@ namespace SOLLALIO.Galileo.BLL.Security
             if (!privilegeAccess)
             {
                 NotifyUnauthorized();
-                throw new UnauthorizedAccessException("User does not have sufficient privilege to perform that task.");
+                throw new UnauthorizedAccessException(SecurityMessages.SecurityUnauthorizedMessage);
             }
         }
 
@@ -398,7 +398,7 @@ namespace SOLLALIO.Galileo.BLL.Security
             {
                 // A missing name fails as an InvalidOperationException, separate from the
                 // UnauthorizedAccessException used for refused access.
-                throw new InvalidOperationException("Could not determine appropriate username for current user.");
+                throw new InvalidOperationException(SecurityMessages.SecurityUsernameError);
             }
 
             return username;

@@ -207,7 +207,7 @@ namespace SOLLALIO.Galileo.BLL.Security
 		/// <summary>
 		/// Gets the model behind the business object.
 		/// </summary>
-		internal new Entity.Security.User ModelBase { get { return _modelBase; } }
+		internal Entity.Security.User ModelBase { get { return _modelBase; } }
     	#endregion Public Properties / Attributes
 
 		#region Custom Events
@@ -248,8 +248,8 @@ namespace SOLLALIO.Galileo.BLL.Security
 					var currentDateTime = System.DateTime.UtcNow;
 
 					// This being a user creation request we'll assume we can save the record.
-					_modelBase.CreatedByUserId = 9999;
-					_modelBase.ModifiedByUserId = 9999;
+					_modelBase.CreatedByUserId = ModelBaseAuditHelper.SystemUserId;
+					_modelBase.ModifiedByUserId = ModelBaseAuditHelper.SystemUserId;
 					_modelBase.DateCreatedUTC = currentDateTime;
 					_modelBase.DateModifiedUTC = currentDateTime;
 				}
@@ -280,7 +280,7 @@ namespace SOLLALIO.Galileo.BLL.Security
 			// Creation is refused before anything is built or saved when automatic user creation
 			// is off.
 			if (!securityConfiguration.EnableAutomaticUserCreation)
-				throw new System.InvalidOperationException("System is not configured to enable automatic user creation.");
+				throw new System.InvalidOperationException(SecurityMessages.SecurityAutoUserCreationIsDisabled);
 
 			var result = new User();
 			var helper = new UserSecurityHelper(result);
@@ -325,7 +325,7 @@ namespace SOLLALIO.Galileo.BLL.Security
             var username = authenticationHelper.GetIdentityDomain(identity) + "\\" + authenticationHelper.GetIdentityAccountName(identity);
 
 			if (string.IsNullOrWhiteSpace(username))
-				throw new System.InvalidOperationException("Could not determine appropriate username for current user.");
+				throw new System.InvalidOperationException(SecurityMessages.SecurityUsernameError);
 
 			var user = new User();
 
@@ -398,7 +398,7 @@ namespace SOLLALIO.Galileo.BLL.Security
 		{
 			// Reject a null identity or one without a name before any directory lookup runs.
 			if (identity == null || string.IsNullOrEmpty(identity.Name))
-				throw new System.ArgumentException("Specified identity is not valid or does not adequetely describe a user.");
+				throw new System.ArgumentException(SecurityMessages.SecurityIdentityError);
 
             var authenticationHelper = new ActiveDirectoryAuthenticationHelper();
 

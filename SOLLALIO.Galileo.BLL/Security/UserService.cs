@@ -18,7 +18,7 @@ namespace SOLLALIO.Galileo.BLL.Security
         public UserService(IReadOnlyRepository<EBLL.User> userRepository)
         {
             if (userRepository == null)
-                throw new ArgumentNullException("teamuserRepositoryAssessmentRepository");
+                throw new ArgumentNullException(nameof(userRepository));
 
             _userRepository = userRepository;
         }

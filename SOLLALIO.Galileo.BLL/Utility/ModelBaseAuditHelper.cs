@@ -1,6 +1,5 @@
 using System;
 using SOLLALIO.Framework.Data;
-using SOLLALIO.Galileo.Config;
 
 namespace SOLLALIO.Galileo.BLL.Utility
 {
@@ -10,8 +9,6 @@ namespace SOLLALIO.Galileo.BLL.Utility
 
         internal static void HandleModelBaseBeforeSave(ModelBase modelBase)
         {
-            var securityConfiguration = new SecurityConfiguration();
-
             var currentUserId = SystemUserId;
 
             var currentUtc = DateTime.UtcNow;
