@@ -44,7 +44,7 @@ namespace SOLLALIO.Galileo.WebAPI
             var listener = new DatabaseLogListener();
             listener.Level = LogLevel.Error;
             LogProvider.Instance.AddListener("SOLLALIO.Galileo.WebAPI.DatabaseLogListener",
-                                             (ILogListener) listener);
+                                             listener);
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace SOLLALIO.Galileo.WebAPI
             var listener = new DefaultEventLogListener(LogLevel.All, "SOLLALIO.Galileo.WebAPI", "Application");
 
             LogProvider.Instance.AddListener("SOLLALIO.Galileo.WebAPI.EventLogListener",
-                                             (ILogListener) listener);
+                                             listener);
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace SOLLALIO.Galileo.WebAPI
             }
 
             LogProvider.Instance.AddListener("SOLLALIO.Galileo.WebAPI.TextLogListener",
-                                             (ILogListener) listener);
+                                             listener);
         }
     }
 }

@@ -364,7 +364,6 @@ namespace SOLLALIO.Galileo.WebAPI.Controllers {
 		[ExceptionHandler(_className, 1060, "Exception occurred while updating a user - [POST] /api/auth/users")]
 		public IHttpActionResult PutUser(int id, [FromBody]WebSafeUser userData) {
 			if (userData == null ||
-				userData == null ||
 				userData.Id != id) {
 				LogProvider.Instance.Log(new LogEntry(LogLevel.Warn, DateTime.UtcNow, this.GetType().FullName, 1061,
 					"Attempt to update a User with invalid or inconsistent user data."));

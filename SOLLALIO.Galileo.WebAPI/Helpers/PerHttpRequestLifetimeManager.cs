@@ -27,7 +27,6 @@ namespace SOLLALIO.Galileo.WebAPI.Helpers
             /// </summary>
             public override void RemoveValue(ILifetimeContainer container = null)
             {
-                var obj = GetValue();
                 System.Web.HttpContext.Current.Items.Remove(_key);
             }
 

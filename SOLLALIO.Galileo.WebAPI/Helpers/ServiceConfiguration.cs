@@ -62,7 +62,7 @@ namespace SOLLALIO.Galileo.WebAPI.Helpers
             set { _migrateDatabaseOnContextInitialization = value; }
         }
 
-        public bool PreventExcepionLeak
+        public bool PreventExceptionLeak
         {
             get { return _preventExceptionLeak; }
             set { _preventExceptionLeak = value; }

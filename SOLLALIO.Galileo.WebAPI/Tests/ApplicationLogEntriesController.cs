@@ -142,7 +142,7 @@ namespace SOLLALIO.Galileo.WebAPI.Tests
         [ExceptionHandler(ClassName, 1040, "Exception occurred while putting a ApplicationLogEntry - [PUT] /api/ApplicationLogEntries")]
         public IHttpActionResult Put(int id, [FromBody]ApplicationLogEntry data)
         {
-            if ((data == null) || (data == null) || (data.Id != id))
+            if ((data == null) || (data.Id != id))
             {
                 LogProvider.Instance.Log(new LogEntry(LogLevel.Warning, DateTime.UtcNow, GetType().FullName, 1041, "Attempt to update a ApplicationLogEntry with invalid or inconsistent ApplicationLogEntry data."));
                 return BadRequest();

@@ -16,7 +16,7 @@ namespace SOLLALIO.Galileo.WebAPI.Controllers {
         
         private const string _className = "SOLLALIO.Galileo.WebAPI.Controllers.AuthenticationController";
         
-        protected static new NLog.Logger nlogLogger = NLog.LogManager.GetCurrentClassLogger();
+        protected static NLog.Logger nlogLogger = NLog.LogManager.GetCurrentClassLogger();
         
         public AuthenticationController() {
         }
@@ -27,8 +27,7 @@ namespace SOLLALIO.Galileo.WebAPI.Controllers {
         public System.Web.Http.IHttpActionResult ApplyDefaultSecurity() {
             try {
                 SOLLALIO.Galileo.BLL.Security.User user = SOLLALIO.Galileo.BLL.Security.User.CurrentUser();
-                if ((((user == null) 
-                            || (user == null))
+                if (((user == null) 
                             || (user.Id <= 0))) {
                     user = this.CreateNewUser();
                 }
@@ -286,199 +285,6 @@ namespace SOLLALIO.Galileo.WebAPI.Controllers {
             catch (Exception ex) {
                 Framework.Logging.LogProvider.Instance.Log(new Framework.Logging.LogEntry(Framework.Logging.LogLevel.Fatal, System.DateTime.UtcNow, this.GetType().FullName, 1064, string.Format("Error encountered during {0}.", "reseting of user security."), ex));
                 return this.BadRequest((string.Format("Error encountered during {0}.", "the reset of user security.") + " Please try again later or contact your system administrator."));
-            }
-        }
-    }
-}
-namespace SOLLALIO.Galileo.WebAPI.Filters {
-    using System;
-    using System.Linq;
-    using System.Net;
-    using System.Net.Http;
-    using System.Web.Http;
-    using System.Web.Http.Controllers;
-    using System.Web.Http.Filters;
-    using System.Web.Http.ModelBinding;
-    using NLog;
-    using Newtonsoft.Json;
-    using SOLLALIO.Framework;
-    using SOLLALIO.Framework.Logging;
-    
-    
-    [AttributeUsage(AttributeTargets.All, AllowMultiple=false)]
-    public class FilterUnhandledExceptionsAttribute : ExceptionFilterAttribute {
-        
-        private static SOLLALIO.Galileo.WebAPI.Helpers.ServiceConfiguration serviceConfiguration;
-        
-        public FilterUnhandledExceptionsAttribute() {
-            if ((serviceConfiguration == null)) {
-                serviceConfiguration = new SOLLALIO.Galileo.WebAPI.Helpers.ServiceConfiguration(true);
-            }
-        }
-        
-        public override void OnException(HttpActionExecutedContext context) {
-            // The logger is named after the controller and kept in a local, as requests run concurrently
-            Logger logger;
-            try {
-                logger = LogManager.GetLogger(context.ActionContext.ControllerContext.Controller.GetType().FullName);
-                if ((logger == null)) {
-                    logger = LogManager.GetCurrentClassLogger();
-                }
-            }
-            catch (Exception) {
-                logger = LogManager.GetCurrentClassLogger();
-            }
-            logger.Fatal(context.Exception, "Unhandled exception occurred.");
-            if (serviceConfiguration.PreventExcepionLeak) {
-                context.Response = new HttpResponseMessage() {
-                    StatusCode = HttpStatusCode.InternalServerError, Content = new StringContent(" Please try again later or contact your system administrator."), ReasonPhrase = "Internal Server Error"};
-            }
-        }
-    }
-    
-    public class ValidateModelAttribute : ActionFilterAttribute {
-        
-        private static bool _isRequiredField = true;
-        
-        private static SOLLALIO.Galileo.WebAPI.Helpers.ServiceConfiguration serviceConfiguration = null;
-        
-        private static Logger _logger;
-        
-        public ValidateModelAttribute() : 
-                this(string.Empty, true) {
-        }
-        
-        public ValidateModelAttribute(string loggerName, bool isRequired=true) {
-            if ((serviceConfiguration == null)) {
-                serviceConfiguration = new SOLLALIO.Galileo.WebAPI.Helpers.ServiceConfiguration(true);
-            }
-            _isRequiredField = isRequired;
-        }
-        
-        public override void OnActionExecuting(HttpActionContext actionContext) {
-            if (actionContext.ActionArguments.Any(v => v.Value == null)) {
-                RecordValidationException ex = new RecordValidationException("All parameters are required.");
-                var nullParams = actionContext.ActionArguments.Where(v => v.Value == null);
-                // Logger might be a static logger, the controller mighy have a logger configured with its details
-                try {
-                    _logger = LogManager.GetLogger(actionContext.ControllerContext.Controller.GetType().FullName);
-                    if ((_logger == null)) {
-                        _logger = LogManager.GetCurrentClassLogger();
-                    }
-                }
-                catch (Exception) {
-                    _logger = LogManager.GetCurrentClassLogger();
-                }
-                _logger.Error(ex, "One or more method object parameters were null: {0}", string.Join(", ", nullParams.Select(x => x.Key)));
-                if (serviceConfiguration.PreventExcepionLeak) {
-                    actionContext.Response = actionContext.Request.CreateResponse(HttpStatusCode.BadRequest, ex.Message);
-                }
-            }
-            if (!actionContext.ModelState.IsValid) {
-                // Handle model errors
-                var modelErrors = new System.Collections.Generic.HashSet<string>();
-                ModelStateDictionary modelState = actionContext.ModelState;
-                foreach (var kv in modelState) {
-                    foreach (var error in kv.Value.Errors) {
-                        if (!string.IsNullOrWhiteSpace(error.ErrorMessage)) {
-                            modelErrors.Add(error.ErrorMessage);
-                        }
-                        if (((error.Exception != null) 
-                                    && !string.IsNullOrWhiteSpace(error.Exception.Message))) {
-                            modelErrors.Add(error.Exception.Message);
-                        }
-                    }
-                }
-                // Format error message
-                string errorMessage = string.Format("The request is invalid: {0}", string.Join(", ", modelErrors));
-                var ex = new RecordValidationException(errorMessage);
-                if ((_logger == null)) {
-                    _logger = LogManager.GetCurrentClassLogger();
-                }
-                _logger.Error(ex, "Invalid model state: {0}", JsonConvert.SerializeObject(modelState));
-                // Create error response
-                actionContext.Response = actionContext.Request.CreateErrorResponse(HttpStatusCode.BadRequest, errorMessage);
-            }
-        }
-    }
-    
-    [AttributeUsage(AttributeTargets.All, AllowMultiple=false)]
-    public class ExceptionHandlerAttribute : ExceptionFilterAttribute {
-        
-        private static SOLLALIO.Galileo.WebAPI.Helpers.ServiceConfiguration serviceConfiguration;
-        
-        private int _eventId;
-        
-        private SOLLALIO.Framework.Logging.LogLevel _logLevel;
-        
-        private string _message;
-        
-        private string _source;
-        
-        public ExceptionHandlerAttribute(string source) : 
-                this(SOLLALIO.Framework.Logging.LogLevel.Fatal, source, 999, "An uncaught exception occurred triggering the default exception filter.") {
-        }
-        
-        public ExceptionHandlerAttribute(string source, int eventId, string message) : 
-                this(SOLLALIO.Framework.Logging.LogLevel.Fatal, source, eventId, message) {
-        }
-        
-        public ExceptionHandlerAttribute(SOLLALIO.Framework.Logging.LogLevel logLevel, string source, int eventId, string message) {
-            this.LogLevel = logLevel;
-            this.Source = source;
-            this.EventId = eventId;
-            this.Message = message;
-            if ((serviceConfiguration == null)) {
-                serviceConfiguration = new SOLLALIO.Galileo.WebAPI.Helpers.ServiceConfiguration(true);
-            }
-        }
-        
-        public int EventId {
-            get {
-                return this._eventId;
-            }
-            set {
-                this._eventId = value;
-            }
-        }
-        
-        public SOLLALIO.Framework.Logging.LogLevel LogLevel {
-            get {
-                return this._logLevel;
-            }
-            set {
-                this._logLevel = value;
-            }
-        }
-        
-        public string Message {
-            get {
-                return this._message;
-            }
-            set {
-                this._message = value;
-            }
-        }
-        
-        public string Source {
-            get {
-                return this._source;
-            }
-            set {
-                this._source = value;
-            }
-        }
-        
-        public override void OnException(HttpActionExecutedContext context) {
-            string message = this.Message;
-            if ((message.Length == 0)) {
-                message = string.Format("Error encountered during {0}.", "API execution.");
-            }
-            // Log the error
-            SOLLALIO.Framework.Logging.LogProvider.Instance.Log(new SOLLALIO.Framework.Logging.LogEntry(this.LogLevel, System.DateTime.UtcNow, this.Source, this.EventId, message, context.Exception));
-            if (serviceConfiguration.PreventExcepionLeak) {
-                context.Response = new HttpResponseMessage() {
-                    StatusCode = HttpStatusCode.InternalServerError, Content = new StringContent(" Please try again later or contact your system administrator."), ReasonPhrase = "Internal Server Error"};
             }
         }
     }
